@@ -1,11 +1,7 @@
 using System.Windows;
 
 using JaldeVia.Controls.OverlayControls;
-using JaldeVia.Controls.Scans;
-using JaldeVia.ExceptionLogging;
 using JaldeVia.FsApplicationCore.AddIns;
-using JaldeVia.JaldeViaCore;
-using JaldeVia.Options;
 using JaldeVia.FsApplicationCore;
 
 namespace JaldeVia.FootSteps.AddIns

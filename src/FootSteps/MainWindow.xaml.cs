@@ -128,6 +128,7 @@ namespace JaldeVia.FootSteps
             buttonBackgroundBrush = (SolidColorBrush)Application.Current.Resources["XSButtonBackground"];
 
             this.CreateLanguageMenuItems();
+            LngTextMarkup.TranslateHeaders(this);
 
             // TouchUI-Modus setzen.
             this.SetTouchUIMode(m_CoreApp.IsTouchUIEnabled, m_CoreApp.TouchUIForceWin7OSK);

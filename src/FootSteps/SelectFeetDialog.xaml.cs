@@ -40,7 +40,7 @@ namespace JaldeVia.FootSteps
                 {
                     case 0:
                         {
-                            return FootType.FlatFoot;
+                            return FootType.ClassicHighArch;
                         }
                     case 1:
                         {
@@ -48,7 +48,7 @@ namespace JaldeVia.FootSteps
                         }
                     case 2:
                         {
-                            return FootType.ClassicHighArch;
+                            return FootType.FlatFoot;
                         }
                     case 3:
                         {

@@ -810,7 +810,7 @@ namespace JaldeVia.FootSteps.Windows
 				}
 				m_CoreApp.SaveScannerSettings();
 				m_CoreApp.DefaultPressureValue = (float)pressureSaturationSlider.Value;
-				m_CoreApp.DefaultContrastValue = (float)gammaSlider.Value;
+				m_CoreApp.DefaultContrastValue = (float)defaultGammaSlider.Value;
 
 				// The current customer's feet are extracted again with the new settings. Left and
 				// right share one timestamp, so their file names match. They are saved only when

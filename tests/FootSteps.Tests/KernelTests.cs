@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using JaldeVia.FsApplicationCore;
+using Xunit;
+
+namespace FootSteps.Tests
+{
+    /// <summary>
+    /// The kernel as MainWindow makes and uses it, with <see cref="TestUserInterface"/> for the
+    /// window. Each test has its own settings folders in the temporary folder.
+    /// </summary>
+    [Collection("Global")]
+    public class KernelTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "KernelTests_" + Guid.NewGuid().ToString("N"));
+        private readonly TestUserInterface m_UserInterface = new TestUserInterface();
+
+        public KernelTests()
+        {
+            Global.LocalSettingsDirectory = Path.Combine(m_Folder, "Local");
+            Global.DatabaseDirectory = Path.Combine(m_Folder, "Data");
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_Folder))
+            {
+                Directory.Delete(m_Folder, true);
+            }
+        }
+
+        private TestKernel StartKernel()
+        {
+            TestKernel kernel = new TestKernel(m_UserInterface);
+            kernel.LoadAllSettings();
+            return kernel;
+        }
+
+        [Fact]
+        public void ToggledResultAndSizeSettingsPersist()
+        {
+            TestKernel kernel = StartKernel();
+            bool shoeType = !kernel.ShowResultShoeType;
+            bool sizeUK = !kernel.ShowShoeSizeUK;
+
+            kernel.ShowResultShoeType = shoeType;
+            kernel.ShowShoeSizeUK = sizeUK;
+            // As in a new process, which starts with the built-in values.
+            Global.ShowResultShoeType = !shoeType;
+            Global.ShowShoeSizeUK = !sizeUK;
+
+            TestKernel restarted = StartKernel();
+            Assert.Equal(shoeType, restarted.ShowResultShoeType);
+            Assert.Equal(sizeUK, restarted.ShowShoeSizeUK);
+        }
+
+        [Fact]
+        public void ExpertModeUnlocksWithTheRightPasswordOnly()
+        {
+            Global.SaveGlobalConfigSetting("ExpertModePassword", "heel-toe");
+            TestKernel kernel = StartKernel();
+
+            Assert.False(kernel.UnlockExpertMode(true, "toe-heel"));
+            Assert.False(kernel.UnlockExpertMode(true, string.Empty));
+            Assert.False(kernel.CanSwitchToExpertMode);
+
+            Assert.True(kernel.UnlockExpertMode(true, "heel-toe"));
+            Assert.True(kernel.CanSwitchToExpertMode);
+        }
+
+        [Theory]
+        [InlineData(DlgResult.No, false)]
+        [InlineData(DlgResult.Yes, true)]
+        public void QuitAsksAndGoesOnWhenDeclined(DlgResult answer, bool quits)
+        {
+            TestKernel kernel = StartKernel();
+            m_UserInterface.MessageBoxAnswer = answer;
+
+            Assert.Equal(quits, kernel.QuitApplication(false));
+
+            Assert.Equal(quits, m_UserInterface.Calls.Contains("CloseUserInterface"));
+            Assert.Equal(quits ? 800 : 0, Global.ReadLocalConfigSetting("WindowWidth", 0));
+        }
+    }
+
+    /// <summary>
+    /// A kernel as the program's FootStepsCoreApplication derives it; no test here needs its
+    /// licence key.
+    /// </summary>
+    public class TestKernel : FeetScanApplication
+    {
+        public TestKernel(IFeetScanApplicationUI userInterface) : base(userInterface)
+        {
+        }
+
+        public override string CreateTrialLicense() => throw new NotSupportedException();
+        public override string LimitLicense(string fileName) => throw new NotSupportedException();
+        public override string GetHardwareId() => throw new NotSupportedException();
+        public override int GetDaysLeft(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
+        public override bool IsFullLicense(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
+        public override bool IsTrialLicense(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
+        public override int GetVersion(Stream stream) => throw new NotSupportedException();
+        public override int GetVersion(string fileName) => throw new NotSupportedException();
+
+        public override void LoadLicenseFromFile(string fileName, out string firstName, out string lastName, out string eMail, out string hardwareId, out string key)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void LoadLicenseFromStream(Stream stream, out string firstName, out string lastName, out string eMail, out string hardwareId, out string key)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
