@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using JaldeVia.FsApplicationCore;
-using JaldeVia.FsDataService.Core;
 
 namespace JaldeVia
 {

@@ -1,21 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using JaldeVia;
+using JaldeVia.FootSteps;
 using JaldeVia.FsApplicationCore;
 using Xunit;
 
 namespace FootSteps.Tests
 {
     /// <summary>
-    /// The licence key and file through <see cref="FootStepsKey"/>, as FootStepsCoreApplication
-    /// uses it, and the licence server request that FeetScanApplication.ContactLicenseServer makes.
+    /// The licence key and file through <see cref="FootStepsKey"/>, and the licence gate and
+    /// licence server check through <see cref="FootStepsCoreApplication"/>, with test doubles for
+    /// the window and the licence dialog. Each test has its own settings folders in the temporary
+    /// folder.
     /// </summary>
-    public class LicenseTests : IClassFixture<VendorServerFixture>
+    [Collection("Global")]
+    public class LicenseTests : IClassFixture<VendorServerFixture>, IDisposable
     {
         private const string Trial = "Trial License";
 
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "LicenseTests_" + Guid.NewGuid().ToString("N"));
         private readonly FootStepsKey m_Key = new FootStepsKey();
         private readonly VendorServerFixture m_Server;
         private readonly string m_HardwareId;
@@ -24,30 +30,75 @@ namespace FootSteps.Tests
         {
             m_Server = server;
             m_HardwareId = m_Key.GetHardwareId();
+            Global.LocalSettingsDirectory = Path.Combine(m_Folder, "Local");
+            Global.DatabaseDirectory = Path.Combine(m_Folder, "Data");
+            Global.DataDirectory = Path.Combine(m_Folder, "Data");
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_Folder))
+            {
+                Directory.Delete(m_Folder, true);
+            }
         }
 
         /// <summary>
         /// Makes a key the way FootStepsCoreApplication.CreateTrialLicense does, expiring the given
         /// days after today's UTC date.
         /// </summary>
-        private string Generate(string firstName, string lastName, string eMail, string hardwareId, int days)
+        private static string Generate(FootStepsKey key, string firstName, string lastName, string eMail, string hardwareId, int days)
         {
             DateTime expirationDate = DateTime.UtcNow;
 
             expirationDate = new DateTime(expirationDate.Year, expirationDate.Month, expirationDate.Day);
             expirationDate = expirationDate.AddDays(days);
-            return m_Key.Generate(firstName, lastName, eMail, hardwareId, String.Format(CultureInfo.InvariantCulture, "{0}", expirationDate));
+            return key.Generate(firstName, lastName, eMail, hardwareId, String.Format(CultureInfo.InvariantCulture, "{0}", expirationDate));
         }
 
         [Fact]
-        public void TrialHasThirtyDaysAndIsNoFullLicense()
+        public void FirstStartMakesThirtyDayTrial()
         {
-            string key = this.Generate(Trial, Trial, Trial, m_HardwareId, 30);
+            FootStepsCoreApplication kernel = new FootStepsCoreApplication(new LicenseUserInterface());
+            string firstName, lastName, eMail, hardwareId, key;
 
-            Assert.Equal(30, m_Key.DaysLeft(Trial, Trial, Trial, m_HardwareId, key));
-            Assert.True(m_Key.IsLicenseType(LicenseType.Trial, Trial, Trial, Trial, m_HardwareId, key));
-            Assert.False(m_Key.IsLicenseType(LicenseType.Full, Trial, Trial, Trial, m_HardwareId, key));
-            Assert.True(m_Key.IsStillValid(Trial, Trial, Trial, m_HardwareId, key));
+            kernel.ProcessHeartbeat();
+
+            kernel.LoadLicenseFromFile(Global.GetLicenseFilePath(), out firstName, out lastName, out eMail, out hardwareId, out key);
+            Assert.Equal(30, kernel.CheckLicenseDaysLeft());
+            Assert.True(kernel.IsTrialLicense(firstName, lastName, eMail, hardwareId, key));
+            Assert.False(kernel.IsFullLicense(firstName, lastName, eMail, hardwareId, key));
+        }
+
+        /// <summary>
+        /// An expired licence or one of another machine opens the licence dialog; the program goes
+        /// on only when the user saves a valid licence there.
+        /// </summary>
+        [Theory]
+        [InlineData(-1, null, DlgResult.Cancel)]
+        [InlineData(30, "0000-0000-0000-0000", DlgResult.Cancel)]
+        [InlineData(-1, null, DlgResult.OK)]
+        public void HeartbeatOpensTheDialogAndQuitsWhileTheLicenseStaysInvalid(int days, string hardwareId, DlgResult answer)
+        {
+            LicenseUserInterface userInterface = new LicenseUserInterface();
+            FootStepsCoreApplication kernel = new FootStepsCoreApplication(userInterface);
+
+            hardwareId = hardwareId ?? m_HardwareId;
+            m_Key.SaveToFile(Global.GetLicenseFilePath(), "Anna", "Berg", "anna@berg.example", hardwareId,
+                Generate(m_Key, "Anna", "Berg", "anna@berg.example", hardwareId, days));
+            userInterface.Dialog.Result = answer;
+
+            Exception ex = Record.Exception(() => kernel.ProcessHeartbeat());
+
+            if (answer == DlgResult.OK)
+            {
+                Assert.Null(ex);
+            }
+            else
+            {
+                Assert.IsType<Exception>(ex);
+            }
+            Assert.Equal(answer == DlgResult.OK ? new[] { "LoadLicense", "ShowDialog", "SaveLicense" } : new[] { "LoadLicense", "ShowDialog" }, userInterface.Dialog.Calls);
         }
 
         /// <summary>
@@ -62,7 +113,7 @@ namespace FootSteps.Tests
         public void KeyFailsWhenAFieldChanges(int field)
         {
             string[] fields = { "Anna", "Berg", "anna@berg.example", m_HardwareId };
-            string key = this.Generate(fields[0], fields[1], fields[2], fields[3], 30);
+            string key = Generate(m_Key, fields[0], fields[1], fields[2], fields[3], 30);
             string reason;
 
             Assert.True(m_Key.IsValidKey(fields[0], fields[1], fields[2], fields[3], key, out reason));
@@ -83,7 +134,7 @@ namespace FootSteps.Tests
         [Fact]
         public void ExpiredKeyHasDaysBelowZero()
         {
-            string key = this.Generate(Trial, Trial, Trial, m_HardwareId, -1);
+            string key = Generate(m_Key, Trial, Trial, Trial, m_HardwareId, -1);
             string reason;
 
             Assert.True(m_Key.IsValidKey(Trial, Trial, Trial, m_HardwareId, key, out reason));
@@ -94,38 +145,71 @@ namespace FootSteps.Tests
         [Fact]
         public void LicenseFileKeepsEveryFieldAndItsVersion()
         {
-            string fileName = Path.Combine(Path.GetTempPath(), "LicenseTests_" + Guid.NewGuid().ToString("N"));
-            string key = this.Generate("Anna", "Berg", "anna@berg.example", m_HardwareId, 30);
+            string fileName = Path.Combine(m_Folder, "license");
+            string key = Generate(m_Key, "Anna", "Berg", "anna@berg.example", m_HardwareId, 30);
             string firstName, lastName, eMail, hardwareId, loadedKey;
 
-            try
-            {
-                m_Key.SaveToFile(fileName, "Anna", "Berg", "anna@berg.example", m_HardwareId, key);
-                m_Key.LoadFromFile(fileName, out firstName, out lastName, out eMail, out hardwareId, out loadedKey);
+            m_Key.SaveToFile(fileName, "Anna", "Berg", "anna@berg.example", m_HardwareId, key);
+            m_Key.LoadFromFile(fileName, out firstName, out lastName, out eMail, out hardwareId, out loadedKey);
 
-                Assert.Equal(new[] { "Anna", "Berg", "anna@berg.example", m_HardwareId, key }, new[] { firstName, lastName, eMail, hardwareId, loadedKey });
-                Assert.Equal(JaldeViaKeyBase.CurrentFileVersion, m_Key.GetVersion(fileName));
-            }
-            finally
-            {
-                File.Delete(fileName);
-            }
+            Assert.Equal(new[] { "Anna", "Berg", "anna@berg.example", m_HardwareId, key }, new[] { firstName, lastName, eMail, hardwareId, loadedKey });
+            Assert.Equal(JaldeViaKeyBase.CurrentFileVersion, m_Key.GetVersion(fileName));
         }
 
-        [Fact]
-        public void LicenseServerRefusalThrows()
+        /// <summary>
+        /// VendorServer refuses every licence; on a port where nothing listens there is no answer.
+        /// </summary>
+        [Theory]
+        [InlineData(true, typeof(Exception))]
+        [InlineData(false, typeof(HttpRequestException))]
+        public void ContactLicenseServerThrowsOnRefusalOrNoAnswer(bool serverRuns, Type expected)
         {
-            string key = this.Generate(Trial, Trial, Trial, m_HardwareId, 30);
+            FootStepsCoreApplication kernel = new FootStepsCoreApplication(new LicenseUserInterface());
+            int port = serverRuns ? m_Server.Port : VendorServerFixture.FreePort();
 
-            Assert.Throws<Exception>(() => LicenseServer.Confirm(m_Server.BaseUrl + "/license", Trial, Trial, Trial, m_HardwareId, key));
+            Global.SaveGlobalConfigSetting("LicenseServerUrl", "http://127.0.0.1:" + port + "/license");
+            kernel.CreateTrialLicense();
+
+            Assert.IsType(expected, Record.Exception(() => kernel.ContactLicenseServer()));
         }
 
-        [Fact]
-        public void NoAnswerFromLicenseServerThrows()
+        /// <summary>
+        /// The window, with a licence dialog double.
+        /// </summary>
+        private sealed class LicenseUserInterface : TestUserInterface, IFeetScanApplicationUI
         {
-            string url = "http://127.0.0.1:" + VendorServerFixture.FreePort() + "/license";
+            public LicenseDialogDouble Dialog { get; } = new LicenseDialogDouble();
 
-            Assert.Throws<HttpRequestException>(() => LicenseServer.Confirm(url, Trial, Trial, Trial, m_HardwareId, "AAAA"));
+            public new ILicenseDialog GetLicenseDialog() => this.Dialog;
+        }
+
+        /// <summary>
+        /// The licence dialog, whose user answers with <see cref="Result"/> and, on OK, has entered
+        /// a valid licence of this machine.
+        /// </summary>
+        private sealed class LicenseDialogDouble : ILicenseDialog
+        {
+            private readonly FootStepsKey m_Key = new FootStepsKey();
+
+            public DlgResult Result { get; set; } = DlgResult.Cancel;
+            public List<string> Calls { get; } = new List<string>();
+
+            public void LoadLicense(string fileName) => Calls.Add("LoadLicense");
+            public void SetLicenseInfo(string firstName, string lastName, string eMail, string cpuId, string key) => Calls.Add("SetLicenseInfo");
+
+            public DlgResult ShowDialog()
+            {
+                Calls.Add("ShowDialog");
+                return Result;
+            }
+
+            public void SaveLicense(string fileName)
+            {
+                string hardwareId = m_Key.GetHardwareId();
+
+                Calls.Add("SaveLicense");
+                m_Key.SaveToFile(fileName, "Anna", "Berg", "anna@berg.example", hardwareId, Generate(m_Key, "Anna", "Berg", "anna@berg.example", hardwareId, 365));
+            }
         }
     }
 }

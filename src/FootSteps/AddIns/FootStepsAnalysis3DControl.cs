@@ -943,7 +943,7 @@ namespace JaldeVia.FootSteps.AddIns
                         {
                             case FootType.Supinated:
                             case FootType.NeutralPlus:
-                                sFootTypeKey = "HighArched";
+                                sFootTypeKey = "HighArch";
                                 break;
                             case FootType.Normal:
                                 sFootTypeKey = "Normal";

@@ -221,6 +221,32 @@ namespace JaldeVia.FootSteps.AddIns
 
         }
 
+        /// <summary>
+        /// Starts dragging the palette image once the mouse has moved far enough from where it
+        /// was pressed: the shape's file (the image's Tag) goes as a file drop, which the picture
+        /// boxes of the feet take. DoDragDrop returns when the shape is dropped or the drag is
+        /// cancelled.
+        /// </summary>
+        private void StartDrag(object sender, MouseEventArgs e)
+        {
+            Image image = sender as Image;
+            Vector moved = e.GetPosition(null) - dragStartPoint;
+            if (image == null || (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance &&
+                Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance))
+                return;
+
+            dragging = true;
+            try
+            {
+                DataObject data = new DataObject(DataFormats.FileDrop, new string[] { (string)image.Tag });
+                DragDrop.DoDragDrop(image, data, DragDropEffects.Copy);
+            }
+            finally
+            {
+                dragging = false;
+            }
+        }
+
         private void image_DoubleClick(object sender, MouseEventArgs e)
         {
         }

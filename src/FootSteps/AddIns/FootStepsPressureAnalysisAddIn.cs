@@ -1,8 +1,6 @@
 using System.Windows;
 using JaldeVia.FsApplicationCore;
 using JaldeVia.FsApplicationCore.AddIns;
-using JaldeVia.FsApplicationCore.DataClasses;
-using JaldeVia.FsApplicationCore.GlobalResources;
 
 namespace JaldeVia.FootSteps.AddIns {
    /// <summary>

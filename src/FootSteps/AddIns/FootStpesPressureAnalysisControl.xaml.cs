@@ -1,10 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FootSteps.PressureAnalysisAddInDefinitions.Properties;
 using JaldeVia.FsApplicationCore.AddIns;
-using JaldeVia.FsApplicationCore.DataClasses;
-using JaldeVia.FsApplicationCore.GlobalResources;
 using JaldeVia.TouchUI;
 using Timer = System.Timers.Timer;
 

@@ -399,7 +399,7 @@ namespace JaldeVia.FsApplicationCore
 
         #endregion
 
-        #region Data Job Helpers
+        #region Data Job Private Methods
 
         /// <summary>
         /// Runs a job while the program shows that it works; an error is logged and shown with the

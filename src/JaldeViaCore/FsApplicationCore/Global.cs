@@ -120,11 +120,12 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Gets the address of the maker's version file, which tells of updates.
+        /// Gets the address of the maker's version file, which tells of updates: the local setting
+        /// <c>CheckUpdateUrl</c>, else the address the program starts with.
         /// </summary>
         public static string CheckUpdateUrl
         {
-            get { return m_CheckUpdateUrl; }
+            get { return ReadLocalConfigSetting<string>("CheckUpdateUrl", m_CheckUpdateUrl); }
         }
 
         #endregion

@@ -146,7 +146,8 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Writes a licence file (XML, with its format version); an existing file is replaced.
+        /// Writes a licence file (XML, with its format version); an existing file is replaced and a
+        /// missing folder is made.
         /// </summary>
         public void SaveToFile(string fileName, string firstName, string lastName, string eMail, string hardwareId, string key)
         {
@@ -159,6 +160,7 @@ namespace JaldeVia.FsApplicationCore
                     new XElement("HardwareId", hardwareId),
                     new XElement("Key", key)));
 
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
             document.Save(fileName);
         }
 

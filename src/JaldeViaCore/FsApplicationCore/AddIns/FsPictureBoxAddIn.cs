@@ -194,7 +194,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// <param name="usWomen">US women's shoe size.</param>
         /// <param name="shoe">Shoe recommendation.</param>
         /// <param name="insole">Insole recommendation.</param>
-        /// <param name="pronation">Pronation pad recommendation.</param>
+        /// <param name="pronation">Pronation type, for the pronation pad.</param>
         public void DisplayMeasuredValues(IFootAnalyzer analyzer, int shoesizeCorrection,
             FrameworkElement footLength, FrameworkElement forefootWidth, FrameworkElement heelWidth,
             FrameworkElement midfootWidth, FrameworkElement footShape, FrameworkElement footType,
@@ -218,9 +218,9 @@ namespace JaldeVia.FsApplicationCore.AddIns
             SetValue(uk, measured ? UnitConversion.MmToUK(lengthMm).ToString("0.0") : null, Global.ShowResultShoeSize && Global.ShowShoeSizeUK);
             SetValue(usMen, measured ? UnitConversion.MmToUSAMen(lengthMm).ToString("0.0") : null, Global.ShowResultShoeSize && Global.ShowShoeSizeUSMen);
             SetValue(usWomen, measured ? UnitConversion.MmToUSAWomen(lengthMm).ToString("0.0") : null, Global.ShowResultShoeSize && Global.ShowShoeSizeUSWomen);
-            SetValue(shoe, GetRecommendationText("ShoeRecommendation", type, isSkewFoot), Global.ShowResultShoeType);
+            SetValue(shoe, GetRecommendationText("TextShoe", type, isSkewFoot), Global.ShowResultShoeType);
             SetValue(insole, this.GetInsoleRecommendationText(type, isSkewFoot), Global.ShowResultInsoleType);
-            SetValue(pronation, GetRecommendationText("PronationPadRecommendation", type, isSkewFoot), Global.ShowResultPronationType);
+            SetValue(pronation, GetPronationText(type), Global.ShowResultPronationType);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// </summary>
         public string GetInsoleRecommendationText(FootType footType, bool isSkewFoot)
         {
-            return GetRecommendationText("InsoleRecommendation", footType, isSkewFoot);
+            return GetRecommendationText("Text", footType, isSkewFoot);
         }
 
         /// <summary>
@@ -319,8 +319,10 @@ namespace JaldeVia.FsApplicationCore.AddIns
         #region Private Methods
 
         /// <summary>
-        /// The recommendation of a foot type (text key: the kind followed by HighArch, Normal,
-        /// FlatFoot or SkewFoot); empty when nothing was measured.
+        /// The insole (kind "Text") or shoe (kind "TextShoe") recommended for a foot type: the
+        /// text the store may change of Cushion for a normal or high-arched foot, Support for a
+        /// flattened one, Control for a flat, pronated or skew foot; empty when nothing was
+        /// measured.
         /// </summary>
         private static string GetRecommendationText(string kind, FootType footType, bool isSkewFoot)
         {
@@ -328,20 +330,55 @@ namespace JaldeVia.FsApplicationCore.AddIns
             {
                 return string.Empty;
             }
-            string group = "Normal";
-            if (isSkewFoot || footType == FootType.Skewed || footType == FootType.FootSkewForward)
+            string support = "Cushion";
+            if (isSkewFoot || footType == FootType.Skewed || footType == FootType.FootSkewForward
+                || footType == FootType.FlatFoot || footType == FootType.PronatedProtection)
             {
-                group = "SkewFoot";
+                support = "Control";
             }
-            else if (footType == FootType.Supinated || footType == FootType.ClassicHighArch)
+            else if (footType == FootType.Flattened)
             {
-                group = "HighArch";
+                support = "Support";
             }
-            else if (footType == FootType.Flattened || footType == FootType.FlatFoot || footType == FootType.PronatedProtection)
+            return LngTextProvider.GetText(kind + support);
+        }
+
+        /// <summary>
+        /// The pronation type of a foot type, graded for a measured arch: the text the store may
+        /// change; empty when nothing was measured.
+        /// </summary>
+        private static string GetPronationText(FootType footType)
+        {
+            string pronation;
+            switch (footType)
             {
-                group = "FlatFoot";
+                case FootType.Unknown:
+                    return string.Empty;
+                case FootType.NeutralPlus:
+                    pronation = "LightSupination";
+                    break;
+                case FootType.Supinated:
+                    pronation = "StrongSupination";
+                    break;
+                case FootType.ClassicHighArch:
+                    pronation = "Supination";
+                    break;
+                case FootType.Flattened:
+                    pronation = "LightOverpronation";
+                    break;
+                case FootType.PronatedProtection:
+                    pronation = "StrongOverpronation";
+                    break;
+                case FootType.FlatFoot:
+                case FootType.Skewed:
+                case FootType.FootSkewForward:
+                    pronation = "OverPronation";
+                    break;
+                default:
+                    pronation = "Neutral";
+                    break;
             }
-            return LngTextProvider.GetText(kind + group);
+            return LngTextProvider.GetText("TextPronationType" + pronation);
         }
 
         private static string GetInfoVideoName(string videoName, FootType footType)

@@ -2,7 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace JaldeVia.Controls
+using JaldeVia.Controls;
+
+namespace JaldeVia
 {
     /// <summary>
     /// A window that holds only a <see cref="FsMediaPlayer"/>, opened over its owner to play media
