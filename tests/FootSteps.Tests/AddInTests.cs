@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using JaldeVia.FootSteps;
 using JaldeVia.FsApplicationCore;
 using JaldeVia.FsApplicationCore.AddIns;
 using JaldeVia.FsApplicationCore.Data;
@@ -20,7 +21,7 @@ namespace FootSteps.Tests
     {
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "AddInTests_" + Guid.NewGuid().ToString("N"));
         private readonly SelectFeetUserInterface m_UserInterface = new SelectFeetUserInterface();
-        private readonly TestKernel m_Kernel;
+        private readonly FootStepsCoreApplication m_Kernel;
 
         public AddInTests()
         {
@@ -29,7 +30,7 @@ namespace FootSteps.Tests
             Global.CustomerScansDirectory = Path.Combine(m_Folder, "Data", "Scans");
             Global.DatabaseVersion = Global.MaxDatabaseVersion;
             Database.EnsureDefaultDatabase();
-            m_Kernel = new TestKernel(m_UserInterface);
+            m_Kernel = new FootStepsCoreApplication(m_UserInterface);
         }
 
         public void Dispose()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using JaldeVia.FootSteps;
 using JaldeVia.FsApplicationCore;
 using Xunit;
 
@@ -29,9 +30,9 @@ namespace FootSteps.Tests
             }
         }
 
-        private TestKernel StartKernel()
+        private FootStepsCoreApplication StartKernel()
         {
-            TestKernel kernel = new TestKernel(m_UserInterface);
+            FootStepsCoreApplication kernel = new FootStepsCoreApplication(m_UserInterface);
             kernel.LoadAllSettings();
             return kernel;
         }
@@ -39,7 +40,7 @@ namespace FootSteps.Tests
         [Fact]
         public void ToggledResultAndSizeSettingsPersist()
         {
-            TestKernel kernel = StartKernel();
+            FootStepsCoreApplication kernel = StartKernel();
             bool shoeType = !kernel.ShowResultShoeType;
             bool sizeUK = !kernel.ShowShoeSizeUK;
 
@@ -49,7 +50,7 @@ namespace FootSteps.Tests
             Global.ShowResultShoeType = !shoeType;
             Global.ShowShoeSizeUK = !sizeUK;
 
-            TestKernel restarted = StartKernel();
+            FootStepsCoreApplication restarted = StartKernel();
             Assert.Equal(shoeType, restarted.ShowResultShoeType);
             Assert.Equal(sizeUK, restarted.ShowShoeSizeUK);
         }
@@ -58,7 +59,7 @@ namespace FootSteps.Tests
         public void ExpertModeUnlocksWithTheRightPasswordOnly()
         {
             Global.SaveGlobalConfigSetting("ExpertModePassword", "heel-toe");
-            TestKernel kernel = StartKernel();
+            FootStepsCoreApplication kernel = StartKernel();
 
             Assert.False(kernel.UnlockExpertMode(true, "toe-heel"));
             Assert.False(kernel.UnlockExpertMode(true, string.Empty));
@@ -73,43 +74,13 @@ namespace FootSteps.Tests
         [InlineData(DlgResult.Yes, true)]
         public void QuitAsksAndGoesOnWhenDeclined(DlgResult answer, bool quits)
         {
-            TestKernel kernel = StartKernel();
+            FootStepsCoreApplication kernel = StartKernel();
             m_UserInterface.MessageBoxAnswer = answer;
 
             Assert.Equal(quits, kernel.QuitApplication(false));
 
             Assert.Equal(quits, m_UserInterface.Calls.Contains("CloseUserInterface"));
             Assert.Equal(quits ? 800 : 0, Global.ReadLocalConfigSetting("WindowWidth", 0));
-        }
-    }
-
-    /// <summary>
-    /// A kernel as the program's FootStepsCoreApplication derives it; no test here needs its
-    /// licence key.
-    /// </summary>
-    public class TestKernel : FeetScanApplication
-    {
-        public TestKernel(IFeetScanApplicationUI userInterface) : base(userInterface)
-        {
-        }
-
-        public override string CreateTrialLicense() => throw new NotSupportedException();
-        public override string LimitLicense(string fileName) => throw new NotSupportedException();
-        public override string GetHardwareId() => throw new NotSupportedException();
-        public override int GetDaysLeft(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
-        public override bool IsFullLicense(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
-        public override bool IsTrialLicense(string firstName, string lastName, string eMail, string hardwareId, string key) => throw new NotSupportedException();
-        public override int GetVersion(Stream stream) => throw new NotSupportedException();
-        public override int GetVersion(string fileName) => throw new NotSupportedException();
-
-        public override void LoadLicenseFromFile(string fileName, out string firstName, out string lastName, out string eMail, out string hardwareId, out string key)
-        {
-            throw new NotSupportedException();
-        }
-
-        public override void LoadLicenseFromStream(Stream stream, out string firstName, out string lastName, out string eMail, out string hardwareId, out string key)
-        {
-            throw new NotSupportedException();
         }
     }
 }

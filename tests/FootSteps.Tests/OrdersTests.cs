@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using JaldeVia;
+using JaldeVia.FootSteps;
 using JaldeVia.FsApplicationCore;
 using JaldeVia.FsApplicationCore.Files;
 using JaldeVia.FsApplicationCore.Objects;
@@ -79,7 +80,7 @@ namespace FootSteps.Tests
         [Fact]
         public void OrderOfTwoItemsIsWrittenAsArchiveWithPdfCsvAndFootImages()
         {
-            TestKernel kernel = new TestKernel(new TestUserInterface());
+            FootStepsCoreApplication kernel = new FootStepsCoreApplication(new TestUserInterface());
             kernel.BillingAddress.Name = "Stride Shop";
             kernel.BillingAddress.City = "Springfield";
             string leftImage = Path.Combine(m_Folder, "left.png");

@@ -150,7 +150,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// <summary>
         /// Keeps the saturation with the current scan data.
         /// </summary>
-        public void SaveSaturation(float saturation)
+        public virtual void SaveSaturation(float saturation)
         {
             this.Customer.CurrentScanData.Saturation = saturation;
             this.SaveCurrentScanData();
@@ -167,7 +167,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// <summary>
         /// Keeps the gamma with the current scan data.
         /// </summary>
-        public void SaveGamma(float gamma)
+        public virtual void SaveGamma(float gamma)
         {
             this.Customer.CurrentScanData.Gamma = gamma;
             this.SaveCurrentScanData();

@@ -72,19 +72,35 @@ namespace JaldeVia.FsApplicationCore.AddIns
 
         /// <summary>
         /// Shows the pressure maps of the customer's feet in the gamma and saturation kept with
-        /// the scan data. A scan of both feet shown here has a pressure analysis, which the next
-        /// save of its values keeps with it.
+        /// the scan data.
         /// </summary>
         public override void SetCustomer(Customer customer)
         {
             base.SetCustomer(customer);
             this.ShowPressureMap(Side.Left);
             this.ShowPressureMap(Side.Right);
-            MarkPressureAnalysis(customer);
             if (customer != null && this.UserControl != null)
             {
                 this.UserControl.InitValues(this.LoadGamma(), this.LoadSaturation());
             }
+        }
+
+        /// <summary>
+        /// Keeps the saturation with the scan data, which then has a pressure analysis.
+        /// </summary>
+        public override void SaveSaturation(float saturation)
+        {
+            MarkPressureAnalysis(this.Customer);
+            base.SaveSaturation(saturation);
+        }
+
+        /// <summary>
+        /// Keeps the gamma with the scan data, which then has a pressure analysis.
+        /// </summary>
+        public override void SaveGamma(float gamma)
+        {
+            MarkPressureAnalysis(this.Customer);
+            base.SaveGamma(gamma);
         }
 
         #endregion
@@ -92,8 +108,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         #region Internal Methods
 
         /// <summary>
-        /// Marks the customer's scan as having a pressure analysis when it holds both feet; the
-        /// next save of the scan data keeps the mark.
+        /// Marks the customer's scan as having a pressure analysis when it holds both feet.
         /// </summary>
         internal static void MarkPressureAnalysis(Customer customer)
         {
