@@ -2075,6 +2075,7 @@ namespace JaldeVia.FootSteps
             {
                 Process process = new Process();
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Maximized;
+                process.StartInfo.UseShellExecute = true;
                 if (string.IsNullOrEmpty(language))
                 {
                     // Without a language the file is taken directly from the help directory. It is

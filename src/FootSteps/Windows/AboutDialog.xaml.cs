@@ -55,6 +55,7 @@ namespace JaldeVia.FootSteps.Windows
                 ProcessStartInfo info  = new ProcessStartInfo();
 
                 info.FileName  = JaldeVia.FsApplicationCore.Global.VendorHomepage;
+                info.UseShellExecute = true;
                 // Opens the address through the shell. Any failure is reported in a message box
                 // instead of being thrown.
                 Process.Start(info);

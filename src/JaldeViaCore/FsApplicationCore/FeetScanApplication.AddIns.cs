@@ -159,6 +159,17 @@ namespace JaldeVia.FsApplicationCore
 
         #region Private Methods
 
+        /// <summary>
+        /// Shows a changed display setting in the active add-in's view.
+        /// </summary>
+        private void UpdateActiveAddIn()
+        {
+            if (m_ActiveAddIn != null)
+            {
+                m_ActiveAddIn.UpdateUI();
+            }
+        }
+
         private void DeactivateActiveAddIn()
         {
             if (m_ActiveAddIn != null)

@@ -177,6 +177,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowResultShoeSize = value;
                 Global.SaveLocalConfigSetting("ShowResultShoeSize", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -190,6 +191,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowResultShoeType = value;
                 Global.SaveLocalConfigSetting("ShowResultShoeType", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -203,6 +205,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowResultPronationType = value;
                 Global.SaveLocalConfigSetting("ShowResultPronationType", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -216,6 +219,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowResultInsoleType = value;
                 Global.SaveLocalConfigSetting("ShowResultInsoleType", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -229,6 +233,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowResultFootType = value;
                 Global.SaveLocalConfigSetting("ShowResultFootType", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -242,6 +247,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowShoeSizeMP = value;
                 Global.SaveLocalConfigSetting("ShowShoeSizeMP", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -255,6 +261,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowShoeSizeEU = value;
                 Global.SaveLocalConfigSetting("ShowShoeSizeEU", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -268,6 +275,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowShoeSizeUK = value;
                 Global.SaveLocalConfigSetting("ShowShoeSizeUK", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -281,6 +289,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowShoeSizeUSMen = value;
                 Global.SaveLocalConfigSetting("ShowShoeSizeUSMen", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -294,6 +303,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 Global.ShowShoeSizeUSWomen = value;
                 Global.SaveLocalConfigSetting("ShowShoeSizeUSWomen", value);
+                this.UpdateActiveAddIn();
             }
         }
 
@@ -860,12 +870,14 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Shows the message and quits the program without asking.
+        /// Shows the message and quits the program without asking, once the event that called
+        /// this is over: the window's Loaded event calls it and has a further handler that needs
+        /// the window open.
         /// </summary>
         public void ForceQuitApplication(string message)
         {
             m_UserInterface.ShowMessageBox(message, MsgBoxButtons.OK, MsgBoxIcon.Error);
-            this.QuitApplication(true);
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => this.QuitApplication(true)));
         }
 
         #endregion

@@ -33,7 +33,6 @@ namespace JaldeVia.FsApplicationCore
         private static string m_ManufacturerName;
         private static string m_ApplicationName;
         private static string m_VendorHomepage = String.Empty;
-        private static string m_ContactEMail = String.Empty;
         private static string m_CheckUpdateUrl = String.Empty;
         private static string m_DatabaseName = "data.db";
         private static string m_LicenseFileName = "license";
@@ -66,7 +65,6 @@ namespace JaldeVia.FsApplicationCore
             m_DatabaseName = defaultDatabaseName;
             m_LicenseFileName = licenseFileName;
             m_VendorHomepage = vendorHomepage;
-            m_ContactEMail = vendorEMail;
             VendorEMail = vendorEMail;
             m_CheckUpdateUrl = checkForUpdatesUrl;
 
@@ -112,11 +110,12 @@ namespace JaldeVia.FsApplicationCore
         public static string VendorEMail { get; set; }
 
         /// <summary>
-        /// Gets the maker's e-mail address, to which licence requests and orders go.
+        /// Gets the vendor's e-mail address (<see cref="VendorEMail"/>), to which licence requests
+        /// and orders go.
         /// </summary>
         public static string ContactEMail
         {
-            get { return m_ContactEMail; }
+            get { return VendorEMail; }
         }
 
         /// <summary>

@@ -129,8 +129,9 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Gets the days from today (UTC) to the key's expiry date; below zero once it has passed.
-        /// Throws when the key does not belong to the other fields.
+        /// Gets the days from today (UTC) to the key's expiry date; below zero once it has passed,
+        /// <see cref="Int32.MaxValue"/> for a full licence, which does not expire. Throws when the
+        /// key does not belong to the other fields.
         /// </summary>
         public int DaysLeft(string firstName, string lastName, string eMail, string hardwareId, string key)
         {
@@ -142,7 +143,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 throw new InvalidDataException(reason);
             }
-            return (expiry - DateTime.UtcNow.Date).Days;
+            return type == LicenseType.Full ? Int32.MaxValue : (expiry - DateTime.UtcNow.Date).Days;
         }
 
         /// <summary>

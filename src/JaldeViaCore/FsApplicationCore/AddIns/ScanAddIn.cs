@@ -56,7 +56,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
 
         public override int GetSortIdentifier()
         {
-            return 20;
+            return 5;
         }
 
         public override string GetName()

@@ -11,7 +11,8 @@ namespace JaldeVia.FsApplicationCore.Manager
         #region Public Methods
 
         /// <summary>
-        /// Copies a database file and brings the copy to the target version.
+        /// Copies a database file, with the global settings file beside it, and brings the copy to
+        /// the target version.
         /// </summary>
         /// <param name="type">The kind of database (the program has one: Data).</param>
         /// <param name="sourceFile">The database to copy.</param>
@@ -23,6 +24,14 @@ namespace JaldeVia.FsApplicationCore.Manager
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetFile)));
             File.Copy(sourceFile, targetFile, overwrite);
+
+            // The global settings (store data, passwords, licence server) belong to the database.
+            string settingsFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(sourceFile)), "settings.xml");
+            string targetSettingsFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(targetFile)), "settings.xml");
+            if (File.Exists(settingsFile) && !File.Exists(targetSettingsFile))
+            {
+                File.Copy(settingsFile, targetSettingsFile);
+            }
 
             // Every version has the one schema, so adding what is missing brings the copy up to date.
             Database.CreateDatabase(targetFile, targetVersion);
