@@ -83,6 +83,7 @@ namespace FootSteps.Tests
             FootStepsCoreApplication kernel = new FootStepsCoreApplication(new TestUserInterface());
             kernel.BillingAddress.Name = "Stride Shop";
             kernel.BillingAddress.City = "Springfield";
+            kernel.ClientIKNo = "330123456";
             string leftImage = Path.Combine(m_Folder, "left.png");
             string rightImage = Path.Combine(m_Folder, "right.png");
             File.WriteAllBytes(leftImage, new byte[] { 1, 2, 3 });
@@ -106,12 +107,13 @@ namespace FootSteps.Tests
             }
             string[] lines = csv.TrimEnd().Split("\r\n");
             Assert.Equal(3, lines.Length);
-            Assert.StartsWith("Date;Store;FirstName;LastName;LeftFootType;RightFootType;Category;Item;", lines[0]);
-            Assert.Contains(";Stride Shop;Jürgen;Müller;Normal foot;Flat foot;Sport;Running;Cushioning insole;", lines[1]);
+            Assert.StartsWith("Date;Store;ClientName;ClientDescription;ClientIKNo;SiteInfo;FirstName;LastName;LeftFootType;", lines[0]);
+            Assert.Contains(";Stride Shop;;;330123456;;Jürgen;Müller;Normal foot;Flat foot;Sport;Running;Cushioning insole;", lines[1]);
             Assert.EndsWith(";1;Heel spur left", lines[2]);
             // RTF holds ASCII only: other characters are Unicode escapes.
             Assert.Contains(@"M\u252?ller", rtf);
             Assert.Contains("Springfield", rtf);
+            Assert.Contains(": 330123456", rtf);
         }
 
         [Fact]

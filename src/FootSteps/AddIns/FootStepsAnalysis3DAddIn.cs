@@ -177,16 +177,20 @@ namespace JaldeVia.FootSteps.AddIns
 
         /// <summary>
         /// Gets the transform that centres a model's bounds on <see cref="CenterOfOrigin"/> and
-        /// scales their length (Z) to the analysed foot length. Each foot has a model of its own,
-        /// so both sides are fitted alike; without a foot length the model keeps its size.
+        /// scales their length (Z) to the analysed foot length plus the top and bottom of
+        /// <see cref="Global.MeasuringCorrection3D"/>, and their width (X) by the same scale plus its
+        /// left and right. Each foot has a model of its own, so both sides are fitted alike; without
+        /// a foot length the model keeps its size.
         /// </summary>
         public Matrix3D GetDefaultmodelTransformationMatrix(Rect3D bounds, Side side, IFootAnalyzer footAnalyzer)
         {
-            double length = footAnalyzer == null ? 0 : footAnalyzer.FootLength / MillimetresPerUnit;
+            FsPadding correction = Global.MeasuringCorrection3D;
+            double length = footAnalyzer == null || footAnalyzer.FootLength <= 0 ? 0 : (footAnalyzer.FootLength + correction.Top + correction.Bottom) / MillimetresPerUnit;
             double scale = length > 0 && bounds.SizeZ > 0 ? length / bounds.SizeZ : 1;
+            double scaleX = length > 0 && bounds.SizeX > 0 ? scale + (correction.Left + correction.Right) / MillimetresPerUnit / bounds.SizeX : scale;
             Matrix3D matrix = Matrix3D.Identity;
             matrix.Translate(CenterOfOrigin - Fs3DModelHelper.GetCenter(bounds));
-            matrix.Scale(new Vector3D(scale, scale, scale));
+            matrix.Scale(new Vector3D(scaleX, scale, scale));
             return matrix;
         }
 

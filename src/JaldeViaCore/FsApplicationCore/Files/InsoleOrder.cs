@@ -114,7 +114,8 @@ namespace JaldeVia.FsApplicationCore.Files
         /// the <see cref="LastDocument"/> of the customer.
         /// </summary>
         /// <param name="customer">The customer.</param>
-        /// <param name="billingAddress">The store's billing address.</param>
+        /// <param name="billingAddress">The store's billing address; the order writes it with the store data
+        /// of the running program (client name, description, IK number, site info).</param>
         /// <param name="shippingAddress">The store's shipping address; null when it is not sent.</param>
         /// <param name="leftFootType">The text of the left foot type.</param>
         /// <param name="rightFootType">The text of the right foot type.</param>
@@ -214,7 +215,10 @@ namespace JaldeVia.FsApplicationCore.Files
             List<KeyValuePair<string, IList<string>>> sections = new List<KeyValuePair<string, IList<string>>>();
             AddSection(sections, null, string.Format("{0}: {1:g}", LngTextProvider.GetText("LabelOrderDate"), time),
                 string.Format("{0}: {1}", LngTextProvider.GetText("LabelCustomer"), customer.FullName));
-            AddSection(sections, LngTextProvider.GetText("LabelBillingAddress"), billingAddress.ToString());
+            FeetScanApplication store = FeetScanApplication.Current;
+            AddSection(sections, LngTextProvider.GetText("LabelBillingAddress"), new string[] { store.ClientName, store.ClientDescription,
+                string.IsNullOrWhiteSpace(store.ClientIKNo) ? null : string.Format("{0}: {1}", LngTextProvider.GetText("LabelClientIKNo"), store.ClientIKNo),
+                billingAddress.ToString(), store.SiteInfo }.Where(text => !string.IsNullOrWhiteSpace(text)).ToArray());
             if (shippingAddress != null && !shippingAddress.IsEmpty)
             {
                 AddSection(sections, LngTextProvider.GetText("LabelShippingAddress"), shippingAddress.ToString());
@@ -299,12 +303,13 @@ namespace JaldeVia.FsApplicationCore.Files
         {
             char separator = Global.CsvExportSeparatorChar;
             StringBuilder csv = new StringBuilder();
-            AppendCsvLine(csv, separator, "Date", "Store", "FirstName", "LastName", "LeftFootType", "RightFootType",
+            FeetScanApplication store = FeetScanApplication.Current;
+            AppendCsvLine(csv, separator, "Date", "Store", "ClientName", "ClientDescription", "ClientIKNo", "SiteInfo", "FirstName", "LastName", "LeftFootType", "RightFootType",
                 "Category", "Item", "InsoleType", "ShoeSize", "Quantity", "Annotations");
             foreach (OrderItem item in items)
             {
                 AppendCsvLine(csv, separator, time.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture),
-                    billingAddress.Name, customer.FirstName, customer.LastName, leftFootType, rightFootType,
+                    billingAddress.Name, store.ClientName, store.ClientDescription, store.ClientIKNo, store.SiteInfo, customer.FirstName, customer.LastName, leftFootType, rightFootType,
                     item.CategoryA, item.ItemText, item.InsoleType, item.ShoeSize,
                     item.Quantity.ToString(CultureInfo.InvariantCulture), annotations);
             }

@@ -19,6 +19,8 @@ namespace JaldeVia.FsApplicationCore
     /// <item>arch index = midfoot width / ball width, which gives the FootType (FootMeasureRules.GetFootType);</item>
     /// <item>foot angle: the line from the heel row's centre to the ball row's centre against the
     /// vertical; a forefoot turned inwards by 10 degrees or more is a skew foot.</item>
+    /// <item>the shop's measuring correction (<see cref="Global.MeasuringCorrection2D"/>, mm): the length
+    /// gets its top (toes) and bottom (heel), each measured width its left and right.</item>
     /// </list>
     /// </remarks>
     public class FsFootAnalyzer : IFootAnalyzer
@@ -193,10 +195,11 @@ namespace JaldeVia.FsApplicationCore
             int heelRow = FindRow(count, bottom - lengthInPixels / 4, bottom, true);
             int midfootRow = FindRow(count, top + lengthInPixels / 3, top + 2 * lengthInPixels / 3, false);
 
-            m_FootLength = lengthInPixels * mmPerPixelY;
-            m_BallWidth = count[ballRow] * mmPerPixelX;
-            m_HeelWidth = count[heelRow] * mmPerPixelX;
-            m_MidfootWidth = count[midfootRow] * mmPerPixelX;
+            FsPadding correction = Global.MeasuringCorrection2D;
+            m_FootLength = lengthInPixels * mmPerPixelY + correction.Top + correction.Bottom;
+            m_BallWidth = count[ballRow] * mmPerPixelX + correction.Left + correction.Right;
+            m_HeelWidth = count[heelRow] * mmPerPixelX + correction.Left + correction.Right;
+            m_MidfootWidth = count[midfootRow] > 0 ? count[midfootRow] * mmPerPixelX + correction.Left + correction.Right : 0f;
             m_ArchIndex = FootMeasureRules.GetArchIndex(m_MidfootWidth, m_BallWidth);
             m_FootType = FootMeasureRules.GetFootType(m_ArchIndex);
 
