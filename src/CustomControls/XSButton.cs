@@ -12,19 +12,34 @@ namespace CustomControls
     {
         #region Dependency Properties
 
+        /// <summary>
+        /// Identifies the <see cref="IsChecked"/> property.
+        /// </summary>
         public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(
             "IsChecked", typeof(bool?), typeof(XSButton),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsCheckedChanged));
 
+        /// <summary>
+        /// Identifies the <see cref="GlowColor"/> property.
+        /// </summary>
         public static readonly DependencyProperty GlowColorProperty = DependencyProperty.Register(
             "GlowColor", typeof(Brush), typeof(XSButton), new FrameworkPropertyMetadata(null));
 
+        /// <summary>
+        /// Identifies the <see cref="Icon"/> property.
+        /// </summary>
         public static readonly DependencyProperty IconProperty = DependencyProperty.Register(
             "Icon", typeof(object), typeof(XSButton), new FrameworkPropertyMetadata(null));
 
+        /// <summary>
+        /// Identifies the <see cref="Checked"/> event.
+        /// </summary>
         public static readonly RoutedEvent CheckedEvent = EventManager.RegisterRoutedEvent(
             "Checked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(XSButton));
 
+        /// <summary>
+        /// Identifies the <see cref="Unchecked"/> event.
+        /// </summary>
         public static readonly RoutedEvent UncheckedEvent = EventManager.RegisterRoutedEvent(
             "Unchecked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(XSButton));
 
@@ -59,12 +74,18 @@ namespace CustomControls
             set { SetValue(IconProperty, value); }
         }
 
+        /// <summary>
+        /// Raised when <see cref="IsChecked"/> becomes true.
+        /// </summary>
         public event RoutedEventHandler Checked
         {
             add { AddHandler(CheckedEvent, value); }
             remove { RemoveHandler(CheckedEvent, value); }
         }
 
+        /// <summary>
+        /// Raised when <see cref="IsChecked"/> becomes false or null.
+        /// </summary>
         public event RoutedEventHandler Unchecked
         {
             add { AddHandler(UncheckedEvent, value); }
@@ -86,10 +107,14 @@ namespace CustomControls
 
         #endregion
 
+        #region Private Methods
+
         private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             XSButton button = (XSButton)d;
             button.RaiseEvent(new RoutedEventArgs((bool?)e.NewValue == true ? CheckedEvent : UncheckedEvent, button));
         }
+
+        #endregion
     }
 }

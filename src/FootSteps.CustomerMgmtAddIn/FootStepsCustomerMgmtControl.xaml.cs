@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -8,106 +7,96 @@ using JaldeVia.FsApplicationCore.Objects;
 
 namespace JaldeVia.FootSteps.AddIns
 {
-    /// <summary>
-    /// The customers in a list that the search box narrows; New, Edit and Delete, and Choose (or
-    /// a double click) to make the selected customer the current one.
-    /// </summary>
-    public partial class FootStepsCustomerMgmtControl : UserControl, ICustomerMgmtControl
-    {
-        #region Private Fields
+	/// <summary>
+	/// The customers in a list that the search box narrows; New, Edit and Delete, and Choose (or
+	/// a double click) to make the selected customer the current one.
+	/// </summary>
+	public partial class FootStepsCustomerMgmtControl : UserControl, ICustomerMgmtControl
+	{
+		#region Private Fields
 
-        private readonly CustomerMgmtAddIn m_AddIn;
+		private readonly CustomerMgmtAddIn m_AddIn;
 
-        #endregion
+		#endregion
 
-        #region Constructor
+		#region Constructor
 
-        /// <summary>
-        /// Creates the view of the add-in, listing all customers.
-        /// </summary>
-        public FootStepsCustomerMgmtControl(CustomerMgmtAddIn addIn)
-        {
-            if (addIn == null)
-            {
-                throw new ArgumentNullException("addIn");
-            }
+		/// <summary>
+		/// Creates the view of the add-in, listing all customers.
+		/// </summary>
+		public FootStepsCustomerMgmtControl(CustomerMgmtAddIn addIn)
+		{
+			m_AddIn = addIn;
+			this.InitializeComponent();
+			this.UpdateUI();
+		}
 
-            m_AddIn = addIn;
-            this.InitializeComponent();
-            this.UpdateUI();
-        }
+		#endregion
 
-        #endregion
+		#region ICustomerMgmtControl Members
 
-        #region ICustomerMgmtControl Members
+		/// <summary>
+		/// Lists the customers the search text finds.
+		/// </summary>
+		public void UpdateUI()
+		{
+			this.customerGrid.ItemsSource = m_AddIn.GetCustomers(this.txtSearch.Text);
+		}
 
-        public CustomerMgmtAddIn AddIn
-        {
-            get { return m_AddIn; }
-        }
+		#endregion
 
-        /// <summary>
-        /// Lists the customers the search text finds.
-        /// </summary>
-        public void UpdateUI()
-        {
-            this.customerGrid.ItemsSource = m_AddIn.GetCustomers(this.txtSearch.Text);
-        }
+		#region Private Properties
 
-        #endregion
+		private Customer SelectedCustomer
+		{
+			get { return this.customerGrid.SelectedItem as Customer; }
+		}
 
-        #region Private Properties
+		#endregion
 
-        private Customer SelectedCustomer
-        {
-            get { return this.customerGrid.SelectedItem as Customer; }
-        }
+		#region Event Handlers
 
-        #endregion
+		private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
+		{
+			this.UpdateUI();
+		}
 
-        #region Event Handlers
+		private void btnNew_Click(object sender, RoutedEventArgs e)
+		{
+			m_AddIn.NewCustomer();
+			this.UpdateUI();
+		}
 
-        private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            this.UpdateUI();
-        }
+		private void btnEdit_Click(object sender, RoutedEventArgs e)
+		{
+			if (this.SelectedCustomer != null)
+			{
+				m_AddIn.EditCustomer(this.SelectedCustomer);
+				this.UpdateUI();
+			}
+		}
 
-        private void btnNew_Click(object sender, RoutedEventArgs e)
-        {
-            m_AddIn.NewCustomer();
-            this.UpdateUI();
-        }
+		private void btnDelete_Click(object sender, RoutedEventArgs e)
+		{
+			if (this.SelectedCustomer != null && m_AddIn.DeleteCustomer(this.SelectedCustomer))
+			{
+				this.UpdateUI();
+			}
+		}
 
-        private void btnEdit_Click(object sender, RoutedEventArgs e)
-        {
-            if (this.SelectedCustomer != null)
-            {
-                m_AddIn.EditCustomer(this.SelectedCustomer);
-                this.UpdateUI();
-            }
-        }
+		private void btnSelect_Click(object sender, RoutedEventArgs e)
+		{
+			if (this.SelectedCustomer != null)
+			{
+				m_AddIn.SelectCustomer(this.SelectedCustomer);
+			}
+		}
 
-        private void btnDelete_Click(object sender, RoutedEventArgs e)
-        {
-            if (this.SelectedCustomer != null && m_AddIn.DeleteCustomer(this.SelectedCustomer))
-            {
-                this.UpdateUI();
-            }
-        }
+		private void customerGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+			this.btnSelect_Click(sender, e);
+		}
 
-        private void btnSelect_Click(object sender, RoutedEventArgs e)
-        {
-            if (this.SelectedCustomer != null)
-            {
-                m_AddIn.SelectCustomer(this.SelectedCustomer);
-            }
-        }
-
-        private void customerGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            this.btnSelect_Click(sender, e);
-        }
-
-        #endregion
-    }
+		#endregion
+	}
 }

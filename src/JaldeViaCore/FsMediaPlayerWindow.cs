@@ -27,7 +27,7 @@ namespace JaldeVia
         public FsMediaPlayerWindow(Window owner)
         {
             this.Owner = owner;
-            this.Title = owner != null ? owner.Title : string.Empty;
+            this.Title = owner.Title;
             this.ShowInTaskbar = false;
             this.Background = Brushes.Black;
 

@@ -54,12 +54,7 @@ namespace JaldeVia
 
         private static void UpdateProvider()
         {
-            string file = LngTextProvider.CurrentLanguageFile;
-
-            if (file != null)
-            {
-                m_Provider.Source = new Uri(file, UriKind.Absolute);
-            }
+            m_Provider.Source = new Uri(LngTextProvider.CurrentLanguageFile, UriKind.Absolute);
         }
 
         private static void TranslateTree(DependencyObject element)

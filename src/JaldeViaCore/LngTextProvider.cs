@@ -92,7 +92,7 @@ namespace JaldeVia
 
         /// <summary>
         /// Gets the file of the current language, or of English while the current language has
-        /// none; null without either.
+        /// none.
         /// </summary>
         internal static string CurrentLanguageFile
         {
@@ -104,7 +104,7 @@ namespace JaldeVia
                 {
                     return file;
                 }
-                return m_Files.TryGetValue(FallbackLanguage, out file) ? file : null;
+                return m_Files[FallbackLanguage];
             }
         }
 
@@ -135,13 +135,7 @@ namespace JaldeVia
             m_Texts.Clear();
             m_Files.Clear();
 
-            string directory = Path.Combine(baseDirectory, LanguagesDirectoryName);
-
-            if (!Directory.Exists(directory))
-            {
-                return;
-            }
-            foreach (string file in Directory.GetFiles(directory, "*.xml"))
+            foreach (string file in Directory.GetFiles(Path.Combine(baseDirectory, LanguagesDirectoryName), "*.xml"))
             {
                 Dictionary<string, string> texts = new Dictionary<string, string>();
 
@@ -167,7 +161,7 @@ namespace JaldeVia
         /// </summary>
         public static bool Contains(string language)
         {
-            return language != null && m_Texts.ContainsKey(language);
+            return m_Texts.ContainsKey(language);
         }
 
         /// <summary>
@@ -176,10 +170,6 @@ namespace JaldeVia
         /// </summary>
         public static string GetText(string key)
         {
-            if (key == null)
-            {
-                return null;
-            }
             if (m_CustomizableTextNames.Contains(key))
             {
                 string customText = Global.ReadGlobalConfigSetting<string>(key, null);

@@ -1,6 +1,5 @@
 // Stand-in for the HelixToolkit.Wpf 3D library, which no package registry serves: the name that
 // models and visuals can carry.
-using System;
 using System.Windows;
 
 namespace HelixToolkit.Wpf

@@ -9,16 +9,17 @@ using System.Windows.Media.Media3D;
 namespace HelixToolkit.Wpf
 {
     /// <summary>
-    /// A text centred on a point, facing the camera and of a fixed size on the screen. The
+    /// A black text centred on a point, facing the camera and of a fixed size on the screen. The
     /// <see cref="HelixViewport3D"/> showing it turns and sizes it as the camera moves.
     /// </summary>
     public class BillboardTextVisual3D : ModelVisual3D
     {
+        /// <summary>The height of the text on the screen, in device-independent pixels.</summary>
+        private const double FontSize = 12;
+
         private readonly GeometryModel3D m_Model = new GeometryModel3D();
         private string m_Text;
         private Point3D m_Position;
-        private Brush m_Foreground = Brushes.Black;
-        private double m_FontSize = 12;
         private double m_Aspect;
         /// <summary>The camera and placement the text was last built for; null: build again.</summary>
         private Tuple<Point3D, Vector3D, Vector3D, double, double, Matrix3D> m_BuiltFor;
@@ -50,34 +51,14 @@ namespace HelixToolkit.Wpf
         }
 
         /// <summary>
-        /// Gets or sets the colour of the text.
-        /// </summary>
-        public Brush Foreground
-        {
-            get { return m_Foreground; }
-            set { m_Foreground = value; this.UpdateMaterial(); }
-        }
-
-        /// <summary>
-        /// Gets or sets the height of the text on the screen, in device-independent pixels.
-        /// </summary>
-        public double FontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; this.UpdateMaterial(); }
-        }
-
-        /// <summary>
         /// Builds the text's rectangle across the camera's view.
         /// </summary>
         /// <param name="camera">The camera of the viewport.</param>
         /// <param name="viewportWidth">The width of the viewport in pixels.</param>
         /// <param name="toWorld">The transform from the text's space to the viewport's.</param>
-        internal void Update(ProjectionCamera camera, double viewportWidth, Matrix3D toWorld)
+        internal void Update(PerspectiveCamera camera, double viewportWidth, Matrix3D toWorld)
         {
-            PerspectiveCamera perspective = camera as PerspectiveCamera;
-            double fieldOfView = perspective == null ? 0 : perspective.FieldOfView;
-            var state = Tuple.Create(camera.Position, camera.LookDirection, camera.UpDirection, fieldOfView, viewportWidth, toWorld);
+            var state = Tuple.Create(camera.Position, camera.LookDirection, camera.UpDirection, camera.FieldOfView, viewportWidth, toWorld);
             if (state.Equals(m_BuiltFor))
             {
                 return;
@@ -88,16 +69,14 @@ namespace HelixToolkit.Wpf
             look.Normalize();
             Point3D center = toWorld.Transform(m_Position);
             double distance = Vector3D.DotProduct(center - camera.Position, look);
-            OrthographicCamera orthographic = camera as OrthographicCamera;
-            double pixelSize = orthographic != null ? orthographic.Width / viewportWidth
-                : 2 * distance * Math.Tan(fieldOfView * Math.PI / 360) / viewportWidth;
+            double pixelSize = 2 * distance * Math.Tan(camera.FieldOfView * Math.PI / 360) / viewportWidth;
             if (m_Aspect > 0 && pixelSize > 0 && viewportWidth > 0 && toWorld.HasInverse)
             {
                 Vector3D right = Vector3D.CrossProduct(look, camera.UpDirection);
                 right.Normalize();
                 Vector3D up = Vector3D.CrossProduct(right, look);
-                right *= m_FontSize * pixelSize * m_Aspect / 2;
-                up *= m_FontSize * pixelSize / 2;
+                right *= FontSize * pixelSize * m_Aspect / 2;
+                up *= FontSize * pixelSize / 2;
                 Matrix3D toLocal = toWorld;
                 toLocal.Invert();
                 foreach (Point3D corner in new[] { center - right - up, center + right - up, center + right + up, center - right + up })
@@ -120,12 +99,12 @@ namespace HelixToolkit.Wpf
                 return;
             }
             FormattedText text = new FormattedText(m_Text, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                new Typeface("Segoe UI"), m_FontSize, m_Foreground, 1.0);
+                new Typeface("Segoe UI"), FontSize, Brushes.Black, 1.0);
             Rect bounds = new Rect(0, 0, text.WidthIncludingTrailingWhitespace, text.Height);
             m_Aspect = bounds.Width / bounds.Height;
             DrawingGroup drawing = new DrawingGroup();
             drawing.Children.Add(new GeometryDrawing(Brushes.Transparent, null, new RectangleGeometry(bounds)));
-            drawing.Children.Add(new GeometryDrawing(m_Foreground, null, text.BuildGeometry(new Point())));
+            drawing.Children.Add(new GeometryDrawing(Brushes.Black, null, text.BuildGeometry(new Point())));
             m_Model.Material = m_Model.BackMaterial = new DiffuseMaterial(new DrawingBrush(drawing));
         }
     }

@@ -47,7 +47,7 @@ namespace HelixToolkit.Wpf
         /// <summary>
         /// Ends the camera's moves, so that values set on it show at once.
         /// </summary>
-        internal static void StopAnimations(ProjectionCamera camera)
+        private static void StopAnimations(ProjectionCamera camera)
         {
             camera.BeginAnimation(ProjectionCamera.PositionProperty, null);
             camera.BeginAnimation(ProjectionCamera.LookDirectionProperty, null);

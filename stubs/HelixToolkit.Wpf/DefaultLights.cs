@@ -1,6 +1,5 @@
 // Stand-in for the HelixToolkit.Wpf 3D library, which no package registry serves: its default
 // light setup.
-using System;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 

@@ -79,9 +79,9 @@ namespace HelixToolkit.Wpf
         /// <summary>
         /// Gets or sets the camera.
         /// </summary>
-        public ProjectionCamera Camera
+        public PerspectiveCamera Camera
         {
-            get { return m_Viewport.Camera as ProjectionCamera; }
+            get { return (PerspectiveCamera)m_Viewport.Camera; }
             set { m_Viewport.Camera = value; }
         }
 
@@ -108,15 +108,15 @@ namespace HelixToolkit.Wpf
         /// Moves the camera along its look direction until all visuals fit the view.
         /// </summary>
         /// <param name="animationTime">The time of the move in milliseconds; 0 moves at once.</param>
-        public void ZoomExtents(double animationTime = 200)
+        public void ZoomExtents(double animationTime)
         {
-            PerspectiveCamera camera = this.Camera as PerspectiveCamera;
+            PerspectiveCamera camera = this.Camera;
             Rect3D bounds = Rect3D.Empty;
             foreach (Visual3D visual in this.Children)
             {
                 bounds.Union(FindBounds(visual, Matrix3D.Identity));
             }
-            if (camera == null || bounds.IsEmpty)
+            if (bounds.IsEmpty)
             {
                 return;
             }
@@ -185,11 +185,7 @@ namespace HelixToolkit.Wpf
             Point position = e.GetPosition(this);
             Vector move = position - m_LastMousePosition;
             m_LastMousePosition = position;
-            ProjectionCamera camera = this.Camera;
-            if (camera == null)
-            {
-                return;
-            }
+            PerspectiveCamera camera = this.Camera;
             Vector3D look = camera.LookDirection;
             Vector3D right = Vector3D.CrossProduct(look, camera.UpDirection);
             right.Normalize();
@@ -205,9 +201,7 @@ namespace HelixToolkit.Wpf
             }
             else if (e.MiddleButton == MouseButtonState.Pressed && this.IsPanEnabled && this.ActualWidth > 0)
             {
-                PerspectiveCamera perspective = camera as PerspectiveCamera;
-                double fieldOfView = perspective == null ? 45 : perspective.FieldOfView;
-                double pixelSize = 2 * look.Length * Math.Tan(fieldOfView * Math.PI / 360) / this.ActualWidth;
+                double pixelSize = 2 * look.Length * Math.Tan(camera.FieldOfView * Math.PI / 360) / this.ActualWidth;
                 Vector3D up = Vector3D.CrossProduct(right, look);
                 up.Normalize();
                 Vector3D shift = (right * -move.X + up * move.Y) * pixelSize;
@@ -218,8 +212,8 @@ namespace HelixToolkit.Wpf
         protected override void OnMouseWheel(MouseWheelEventArgs e)
         {
             base.OnMouseWheel(e);
-            ProjectionCamera camera = this.Camera;
-            if (camera != null && this.IsMoveEnabled)
+            PerspectiveCamera camera = this.Camera;
+            if (this.IsMoveEnabled)
             {
                 // Keeps the point looked at and scales the distance to it.
                 Vector3D look = camera.LookDirection;
@@ -237,11 +231,7 @@ namespace HelixToolkit.Wpf
         /// </summary>
         private void OnRendering(object sender, EventArgs e)
         {
-            ProjectionCamera camera = this.Camera;
-            if (camera == null)
-            {
-                return;
-            }
+            PerspectiveCamera camera = this.Camera;
             m_Headlight.Direction = camera.LookDirection;
             foreach (Visual3D visual in this.Children)
             {
@@ -249,7 +239,7 @@ namespace HelixToolkit.Wpf
             }
         }
 
-        private static void UpdateTexts(Visual3D visual, Matrix3D parentToWorld, ProjectionCamera camera, double viewportWidth)
+        private static void UpdateTexts(Visual3D visual, Matrix3D parentToWorld, PerspectiveCamera camera, double viewportWidth)
         {
             Matrix3D toWorld = GetTransform(visual) * parentToWorld;
             BillboardTextVisual3D text = visual as BillboardTextVisual3D;

@@ -1,6 +1,5 @@
 // Stand-in for the HelixToolkit.Wpf 3D library, which no package registry serves: the base of its
 // visuals made of one mesh.
-using System;
 using System.Windows.Media.Media3D;
 
 namespace HelixToolkit.Wpf

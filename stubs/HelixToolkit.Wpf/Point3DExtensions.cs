@@ -1,6 +1,5 @@
 // Stand-in for the HelixToolkit.Wpf 3D library, which no package registry serves: its point
 // extension methods.
-using System;
 using System.Windows.Media.Media3D;
 
 namespace HelixToolkit.Wpf

@@ -58,12 +58,7 @@ namespace JaldeVia.ImageAcquisition
         {
             TestScanImage.CheckDriver(m_DriverLeft);
             TestScanImage.CheckDriver(m_DriverRight);
-            TestScanImage.CheckFileName(FileNameLeft);
-            TestScanImage.CheckFileName(FileNameRight);
-            if (log != null)
-            {
-                log(string.Format("Scanning with {0} and {1} at {2} dpi to {3} and {4}", m_DriverLeft, m_DriverRight, GlobalScannerSettings.Resolution, FileNameLeft, FileNameRight));
-            }
+            log(string.Format("Scanning with {0} and {1} at {2} dpi to {3} and {4}", m_DriverLeft, m_DriverRight, GlobalScannerSettings.Resolution, FileNameLeft, FileNameRight));
             using (Bitmap scan = TestScanImage.Draw(Side.Left))
             {
                 scan.Save(FileNameLeft, GdiHelpers.GetImageFormat(FileNameLeft));

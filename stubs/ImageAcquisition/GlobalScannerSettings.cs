@@ -1,6 +1,5 @@
 // Stand-in for the scanner driver (TWAIN/WIA), which can't run here: the settings a scan is
 // made with. The stand-in scan draws its image at this resolution, rotation and mirroring.
-using System;
 
 namespace JaldeVia.ImageAcquisition
 {

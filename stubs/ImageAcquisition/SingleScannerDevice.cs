@@ -44,11 +44,7 @@ namespace JaldeVia.ImageAcquisition
         public void Scan(Action<string> log)
         {
             TestScanImage.CheckDriver(m_Driver);
-            TestScanImage.CheckFileName(FileName);
-            if (log != null)
-            {
-                log(string.Format("Scanning with {0} at {1} dpi to {2}", m_Driver, GlobalScannerSettings.Resolution, FileName));
-            }
+            log(string.Format("Scanning with {0} at {1} dpi to {2}", m_Driver, GlobalScannerSettings.Resolution, FileName));
             using (Bitmap scan = TestScanImage.Draw(Side.Right, Side.Left))
             {
                 scan.Save(FileName, GdiHelpers.GetImageFormat(FileName));

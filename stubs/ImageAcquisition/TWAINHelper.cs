@@ -1,6 +1,5 @@
 // Stand-in for the scanner driver (TWAIN/WIA), which can't run here: the TWAIN source list.
 // It lists one test scanner, whose scans TestScanImage draws.
-using System;
 using System.Collections.Generic;
 
 namespace JaldeVia.ImageAcquisition
@@ -20,10 +19,7 @@ namespace JaldeVia.ImageAcquisition
         /// </summary>
         public static IEnumerable<ScannerDriverInfo> GetScanners(List<string> discoveredScanners)
         {
-            if (discoveredScanners != null)
-            {
-                discoveredScanners.Add("TWAIN scanner found: " + TestScanner.Name + " (test scanner: draws a scan of two feet)");
-            }
+            discoveredScanners.Add("TWAIN scanner found: " + TestScanner.Name + " (test scanner: draws a scan of two feet)");
             return new List<ScannerDriverInfo>() { TestScanner };
         }
     }

@@ -79,17 +79,6 @@ namespace JaldeVia.ImageAcquisition
         }
 
         /// <summary>
-        /// Throws when no file is given for the scan.
-        /// </summary>
-        internal static void CheckFileName(string fileName)
-        {
-            if (string.IsNullOrEmpty(fileName))
-            {
-                throw new InvalidOperationException("No file name given for the scan.");
-            }
-        }
-
-        /// <summary>
         /// A footprint 260 mm long, in mm from the heel's end: heel, the outer midfoot band (the
         /// arch does not touch the glass), ball and five toes. Its ball is 96 mm wide and its
         /// narrowest midfoot about 37 mm, an arch index of about 0.39 (a normal foot). Seen from

@@ -96,7 +96,7 @@ namespace FootSteps.Tests
             m_UserInterface.Dialog.ShoeSize = 8.5f;
             m_UserInterface.Dialog.ShoeSizeUnit = ShoeSizeUnit.UKshoeSize;
 
-            Assert.True(ScanAddIn.SelectFeet(m_Kernel, customer));
+            ScanAddIn.SelectFeet(m_Kernel, customer);
 
             ScanData kept = Customer.Load(customer.CustomerID).GetAllScanData().Single();
             Assert.Equal(FootType.ClassicHighArch, kept.FootType);

@@ -142,6 +142,7 @@ namespace FootSteps.Tests
             customer.SaveScanData();
             string newDirectory = Path.Combine(m_Folder, "Moved");
             string newDb = Path.Combine(newDirectory, Path.GetFileName(Global.GetDataDBFile(Global.MaxDatabaseVersion)));
+            Directory.CreateDirectory(newDirectory);
 
             DatabaseManager.CopyDatabase(DatabaseType.Data, Global.GetDataDBFile(Global.DatabaseVersion), Global.DatabaseVersion, newDb, Global.MaxDatabaseVersion, true);
             Global.DatabaseDirectory = newDirectory;

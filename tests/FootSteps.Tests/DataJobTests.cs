@@ -65,7 +65,7 @@ namespace FootSteps.Tests
             Global.CsvExportWithColumnNames = withColumnNames;
             string file = Path.Combine(m_Folder, "export.csv");
 
-            FeetScanApplication.WriteCsv(new[] { customer.CustomerID }, file, ExportMode.All);
+            FeetScanApplication.WriteCsv(new[] { customer.CustomerID }, file);
 
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(withColumnNames ? 3 : 2, lines.Length);
@@ -128,7 +128,7 @@ namespace FootSteps.Tests
             Global.DataExportUserName = "shop1";
             Global.DataExportPassword = new NetworkCredential(string.Empty, "secret").SecurePassword;
             string file = Path.Combine(m_Folder, "Anna Berg (1).csv");
-            FeetScanApplication.WriteCsv(new[] { customer.CustomerID }, file, ExportMode.All);
+            FeetScanApplication.WriteCsv(new[] { customer.CustomerID }, file);
 
             FeetScanApplication.UploadFile(file, m_Server.BaseUrl + "/upload");
 

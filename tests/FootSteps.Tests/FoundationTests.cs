@@ -163,11 +163,8 @@ namespace FootSteps.Tests
             Assert.Equal(30f, UnitConversion.MmToUsaAndUKRaw(254), 3);
             Assert.Equal(254f, UnitConversion.UsaAndUKToMmRaw(30f), 3);
             Assert.Equal(5f, UnitConversion.MmToUK(254), 3);
-            Assert.Equal(254f, UnitConversion.UKToMm(5f), 3);
             Assert.Equal(6f, UnitConversion.MmToUSAMen(254), 3);
-            Assert.Equal(254f, UnitConversion.USAMenToMm(6f), 3);
             Assert.Equal(7f, UnitConversion.MmToUSAWomen(254), 3);
-            Assert.Equal(254f, UnitConversion.USAWomenToMm(7f), 3);
         }
 
         [Fact]
@@ -178,7 +175,6 @@ namespace FootSteps.Tests
             {
                 UnitConversion.SizeModifierUK = -24.5f;
                 Assert.Equal(5.5f, UnitConversion.MmToUK(254), 3);
-                Assert.Equal(254f, UnitConversion.UKToMm(5.5f), 3);
             }
             finally
             {

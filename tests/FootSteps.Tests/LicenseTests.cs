@@ -195,7 +195,6 @@ namespace FootSteps.Tests
             public List<string> Calls { get; } = new List<string>();
 
             public void LoadLicense(string fileName) => Calls.Add("LoadLicense");
-            public void SetLicenseInfo(string firstName, string lastName, string eMail, string cpuId, string key) => Calls.Add("SetLicenseInfo");
 
             public DlgResult ShowDialog()
             {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using JaldeVia.FsApplicationCore;
 using JaldeVia.FsApplicationCore.AddIns;
@@ -15,20 +14,10 @@ namespace FootSteps.Tests
 
         public DlgResult MessageBoxAnswer { get; set; } = DlgResult.OK;
 
-        public string ManufacturerName => "Northwind Labs";
-        public string ApplicationName => "FootSteps";
-        public string DefaultDataDirectory => null;
-        public string DefaultDatabaseName => "data.db";
-        public string LicenseFileName => "fslc";
         public bool IsFullscreenWindow => false;
 
-        public void ShowProgress(int progress, bool finished, bool showProgressWindow) => Calls.Add("ShowProgress");
-        public void SetWindowTitle(string lastName, string firstName, string text) => Calls.Add("SetWindowTitle");
-        public void SetWindowTitle(string lastName, string firstName) => Calls.Add("SetWindowTitle");
         public void SetWindowTitle(string windowTitle) => Calls.Add("SetWindowTitle");
-        public bool CheckProtectedModePermission() => true;
         public void EnterFullscreenMode(bool enableProtectedMode) => Calls.Add("EnterFullscreenMode");
-        public void LeaveFullscreenMode(bool disableProtecedMode) => Calls.Add("LeaveFullscreenMode");
         public void SetWindowPos(int left, int top, int width, int height, WndState state) => Calls.Add("SetWindowPos");
 
         public void GetWindowPos(out int left, out int top, out int width, out int height, out WndState state)
@@ -47,12 +36,9 @@ namespace FootSteps.Tests
         public void ShowAboutDialog() => Calls.Add("ShowAboutDialog");
         public void ShowHelpWindow(int screenX, int screenY, string path) => Calls.Add("ShowHelpWindow");
         public void PlayMedia(string fileName) => Calls.Add("PlayMedia");
-        public void PlayMedia(IEnumerable<string> fileNames) => Calls.Add("PlayMedia");
         public void CloseUserInterface() => Calls.Add("CloseUserInterface");
 
-        public DlgResult ShowMessageBox(string text, MsgBoxButtons buttons, MsgBoxIcon icon) => ShowMessageBox(text, ApplicationName, buttons, icon);
-
-        public DlgResult ShowMessageBox(string text, string caption, MsgBoxButtons buttons, MsgBoxIcon icon)
+        public DlgResult ShowMessageBox(string text, MsgBoxButtons buttons, MsgBoxIcon icon)
         {
             Calls.Add("ShowMessageBox");
             return MessageBoxAnswer;

@@ -3,6 +3,9 @@ using Xunit;
 
 namespace FootSteps.Tests
 {
+    /// <summary>
+    /// The touch UI mode made from the settings, and whether it shows the on-screen keyboard.
+    /// </summary>
     public class TouchUIHelperTests
     {
         [Fact]

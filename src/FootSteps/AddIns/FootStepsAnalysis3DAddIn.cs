@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -135,15 +134,11 @@ namespace JaldeVia.FootSteps.AddIns
         #region Public Methods
 
         /// <summary>
-        /// Reads a model; each group of an OBJ model is a child of the group returned.
+        /// Reads a model in OBJ text, the format the view's models come in; each group of the
+        /// model is a child of the group returned.
         /// </summary>
-        /// <exception cref="NotSupportedException">The format is not OBJ.</exception>
         public Model3DGroup LoadModel(Stream stream, ModelFormat format)
         {
-            if (format != ModelFormat._obj)
-            {
-                throw new NotSupportedException(format.ToString());
-            }
             using (TextReader reader = new StreamReader(stream))
             {
                 return CreateModel(ObjMeshReader.Read(reader));
@@ -185,7 +180,7 @@ namespace JaldeVia.FootSteps.AddIns
         public Matrix3D GetDefaultmodelTransformationMatrix(Rect3D bounds, Side side, IFootAnalyzer footAnalyzer)
         {
             FsPadding correction = Global.MeasuringCorrection3D;
-            double length = footAnalyzer == null || footAnalyzer.FootLength <= 0 ? 0 : (footAnalyzer.FootLength + correction.Top + correction.Bottom) / MillimetresPerUnit;
+            double length = footAnalyzer.FootLength <= 0 ? 0 : (footAnalyzer.FootLength + correction.Top + correction.Bottom) / MillimetresPerUnit;
             double scale = length > 0 && bounds.SizeZ > 0 ? length / bounds.SizeZ : 1;
             double scaleX = length > 0 && bounds.SizeX > 0 ? scale + (correction.Left + correction.Right) / MillimetresPerUnit / bounds.SizeX : scale;
             Matrix3D matrix = Matrix3D.Identity;

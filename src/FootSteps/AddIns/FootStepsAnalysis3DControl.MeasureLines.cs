@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
@@ -14,14 +13,11 @@ namespace JaldeVia.FootSteps.AddIns
     public partial class FootStepsAnalysis3DControl
     {
         /// <summary>
-        /// Gets the finished measure lines of both feet (a line being drawn, which has no end yet,
-        /// is left out).
+        /// Gets the measure lines of both feet.
         /// </summary>
         internal IEnumerable<(Side Side, Point3D From, Point3D To)> GetMeasureLines()
         {
-            return m_MeasureLines.Where(line => line.To != line.From)
-                .Select(line => (line.Parent == this.leftViewport3D ? Side.Left : Side.Right, line.From, line.To))
-                .ToList();
+            return m_MeasureLines.Select(line => (line.Parent == this.leftViewport3D ? Side.Left : Side.Right, line.From, line.To));
         }
 
         /// <summary>

@@ -27,8 +27,6 @@ namespace JaldeVia.Controls
         /// </summary>
         public FsMediaLabel()
         {
-            // A label takes the implicit Label style only by its own type, so it is named here.
-            this.SetResourceReference(StyleProperty, typeof(Label));
             // A TextBlock, because a plain string content would turn an underscore of the file
             // name into an access key.
             m_TextBlock = new TextBlock();

@@ -1,5 +1,3 @@
-using System;
-
 namespace JaldeVia.FsApplicationCore
 {
     #region Dialogs and Message Boxes
@@ -73,9 +71,6 @@ namespace JaldeVia.FsApplicationCore
     /// </summary>
     public enum ExportMode
     {
-        /// <summary>The latest measurement only.</summary>
-        Latest,
-
         /// <summary>Every measurement.</summary>
         All
     }

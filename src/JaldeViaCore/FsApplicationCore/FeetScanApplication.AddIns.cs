@@ -12,7 +12,6 @@ namespace JaldeVia.FsApplicationCore
     {
         #region Private Fields
 
-        private readonly List<Assembly> m_AddInAssemblies = new List<Assembly>();
         private List<IFeetScanApplicationAddIn> m_AllAddIns = new List<IFeetScanApplicationAddIn>();
         private IFeetScanApplicationAddIn m_ActiveAddIn;
 
@@ -44,27 +43,17 @@ namespace JaldeVia.FsApplicationCore
             get { return m_ActiveAddIn; }
         }
 
-        /// <summary>
-        /// Gets the assemblies searched for add-ins besides the program and the add-in assemblies
-        /// beside it.
-        /// </summary>
-        internal List<Assembly> AddInAssemblies
-        {
-            get { return m_AddInAssemblies; }
-        }
-
         #endregion
 
         #region Add-In Methods
 
         /// <summary>
         /// Makes one of every add-in class of the program (FootSteps and the FootSteps.*AddIn*.dll
-        /// beside it) and of <see cref="AddInAssemblies"/>, in tab order. An optional add-in is
-        /// shown as the user left it.
+        /// beside it), in tab order. An optional add-in is shown as the user left it.
         /// </summary>
         public void InitializeAddIns()
         {
-            List<Assembly> assemblies = new List<Assembly>(m_AddInAssemblies);
+            List<Assembly> assemblies = new List<Assembly>();
             assemblies.Add(Assembly.GetEntryAssembly());
             foreach (string fileName in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "FootSteps.*AddIn*.dll"))
             {

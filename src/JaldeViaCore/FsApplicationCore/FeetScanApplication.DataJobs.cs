@@ -56,14 +56,14 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         /// <param name="customerIds">The customers.</param>
         /// <param name="fileNameTemplate">The proposed file name, without extension.</param>
-        /// <param name="mode">All measurements (<see cref="ExportMode.All"/>) or the latest.</param>
+        /// <param name="mode">The measurements written: all (<see cref="ExportMode.All"/>).</param>
         public void CsvExportCustomerTo(int[] customerIds, string fileNameTemplate, ExportMode mode)
         {
             string fileName = this.AskForCsvFile(fileNameTemplate);
 
             if (fileName == null) return;
 
-            this.RunDataJob(() => WriteCsv(customerIds, fileName, mode), "MessageCsvExportFailed");
+            this.RunDataJob(() => WriteCsv(customerIds, fileName), "MessageCsvExportFailed");
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         /// <param name="customerIds">The customers.</param>
         /// <param name="fileNameTemplate">The file name, without extension.</param>
-        /// <param name="mode">All measurements (<see cref="ExportMode.All"/>) or the latest.</param>
+        /// <param name="mode">The measurements written: all (<see cref="ExportMode.All"/>).</param>
         /// <param name="destinationUrl">The address the file is uploaded to.</param>
         public void CsvExportCustomer(int[] customerIds, string fileNameTemplate, ExportMode mode, string destinationUrl)
         {
@@ -85,7 +85,7 @@ namespace JaldeVia.FsApplicationCore
 
                 try
                 {
-                    WriteCsv(customerIds, fileName, mode);
+                    WriteCsv(customerIds, fileName);
                     UploadFile(fileName, destinationUrl);
                 }
                 finally
@@ -160,10 +160,9 @@ namespace JaldeVia.FsApplicationCore
         #region Data Job Workers
 
         /// <summary>
-        /// Writes the customers with their measurements (all, or the latest with a mode other than
-        /// <see cref="ExportMode.All"/>) to a CSV file.
+        /// Writes the customers with all their measurements to a CSV file.
         /// </summary>
-        internal static void WriteCsv(int[] customerIds, string fileName, ExportMode mode)
+        internal static void WriteCsv(int[] customerIds, string fileName)
         {
             List<Tuple<Customer, ScanData>> rows = new List<Tuple<Customer, ScanData>>();
 
@@ -173,10 +172,7 @@ namespace JaldeVia.FsApplicationCore
 
                 if (customer == null) continue;
 
-                IList<ScanData> scans = customer.GetAllScanData();
-
-                if (mode != ExportMode.All) scans = scans.Skip(scans.Count - 1).ToList();
-                foreach (ScanData scan in scans)
+                foreach (ScanData scan in customer.GetAllScanData())
                 {
                     rows.Add(Tuple.Create(customer, scan));
                 }
@@ -397,6 +393,27 @@ namespace JaldeVia.FsApplicationCore
             return count;
         }
 
+        /// <summary>
+        /// Appends one CSV line; a value holding the separator, a quote or a line break is quoted.
+        /// </summary>
+        internal static void AppendCsvLine(StringBuilder text, char separator, params string[] values)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                string value = values[i] ?? String.Empty;
+                if (i > 0)
+                {
+                    text.Append(separator);
+                }
+                if (value.IndexOfAny(new char[] { separator, '"', '\r', '\n' }) >= 0)
+                {
+                    value = "\"" + value.Replace("\"", "\"\"") + "\"";
+                }
+                text.Append(value);
+            }
+            text.Append("\r\n");
+        }
+
         #endregion
 
         #region Data Job Private Methods
@@ -445,23 +462,7 @@ namespace JaldeVia.FsApplicationCore
         {
             char[] invalid = Path.GetInvalidFileNameChars();
 
-            return new string((text ?? String.Empty).Select(c => invalid.Contains(c) ? '_' : c).ToArray());
-        }
-
-        /// <summary>
-        /// Appends one CSV line; a value holding the separator, a quote or a line break is quoted.
-        /// </summary>
-        private static void AppendCsvLine(StringBuilder text, char separator, params string[] values)
-        {
-            for (int i = 0; i < values.Length; i++)
-            {
-                string value = values[i] ?? String.Empty;
-
-                if (i > 0) text.Append(separator);
-                if (value.IndexOfAny(new char[] { separator, '"', '\r', '\n' }) >= 0) value = "\"" + value.Replace("\"", "\"\"") + "\"";
-                text.Append(value);
-            }
-            text.Append("\r\n");
+            return new string(text.Select(c => invalid.Contains(c) ? '_' : c).ToArray());
         }
 
         /// <summary>

@@ -91,18 +91,13 @@ namespace JaldeVia.FsApplicationCore
         /// <summary>
         /// Appends a line with the time and the message to the log file,
         /// <c>&lt;Application&gt;.log</c> in <see cref="Global.DataDirectory"/>. Logging never throws:
-        /// without a data directory, or when the file cannot be written, the message is lost.
+        /// when the file cannot be written, the message is lost.
         /// </summary>
         public static void LogMessage(string message)
         {
             try
             {
-                if (String.IsNullOrEmpty(Global.DataDirectory))
-                {
-                    return;
-                }
-
-                string fileName = Path.Combine(Global.DataDirectory, (Global.ApplicationName ?? "Application") + ".log");
+                string fileName = Path.Combine(Global.DataDirectory, Global.ApplicationName + ".log");
                 string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " " + message + Environment.NewLine;
 
                 lock (m_LogLock)

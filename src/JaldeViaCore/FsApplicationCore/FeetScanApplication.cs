@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 using JaldeVia.FsApplicationCore.AddIns;
 using JaldeVia.FsApplicationCore.Objects;
@@ -802,14 +801,6 @@ namespace JaldeVia.FsApplicationCore
         public DlgResult ShowMessageBox(string text, MsgBoxButtons buttons, MsgBoxIcon icon)
         {
             return m_UserInterface.ShowMessageBox(text, buttons, icon);
-        }
-
-        /// <summary>
-        /// Shows a message box.
-        /// </summary>
-        public DlgResult ShowMessageBox(string text, string caption, MsgBoxButtons buttons, MsgBoxIcon icon)
-        {
-            return m_UserInterface.ShowMessageBox(text, caption, buttons, icon);
         }
 
         /// <summary>

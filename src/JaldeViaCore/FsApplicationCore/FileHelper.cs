@@ -22,10 +22,6 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         public static bool IsImageFile(string path)
         {
-            if (String.IsNullOrEmpty(path))
-            {
-                return false;
-            }
             return m_ImageExtensions.Contains(Path.GetExtension(path), StringComparer.OrdinalIgnoreCase);
         }
 

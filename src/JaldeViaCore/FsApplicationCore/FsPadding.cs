@@ -44,26 +44,10 @@ namespace JaldeVia.FsApplicationCore
     {
         #region Public Methods
 
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-        }
-
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
-            string text = value as string;
+            string[] parts = ((string)value).Split(',');
 
-            if (text == null)
-            {
-                return base.ConvertFrom(context, culture, value);
-            }
-
-            string[] parts = text.Split(',');
-
-            if (parts.Length != 4)
-            {
-                throw new FormatException(text);
-            }
             return new FsPadding
             {
                 Left = Int32.Parse(parts[0], CultureInfo.InvariantCulture),
@@ -75,12 +59,9 @@ namespace JaldeVia.FsApplicationCore
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            if (destinationType == typeof(string) && value is FsPadding)
-            {
-                FsPadding padding = (FsPadding)value;
-                return String.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", padding.Left, padding.Top, padding.Right, padding.Bottom);
-            }
-            return base.ConvertTo(context, culture, value, destinationType);
+            FsPadding padding = (FsPadding)value;
+
+            return String.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", padding.Left, padding.Top, padding.Right, padding.Bottom);
         }
 
         #endregion

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-
 namespace JaldeVia.FsApplicationCore
 {
     public static partial class Global

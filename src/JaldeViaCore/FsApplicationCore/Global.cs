@@ -37,7 +37,6 @@ namespace JaldeVia.FsApplicationCore
         private static string m_DatabaseName = "data.db";
         private static string m_LicenseFileName = "license";
         private static string m_LocalSettingsDirectory;
-        private static string m_TemplatesBaseDirectory;
 
         #endregion
 
@@ -184,19 +183,18 @@ namespace JaldeVia.FsApplicationCore
             {
                 return m_LocalSettingsDirectory ?? Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    m_ManufacturerName ?? String.Empty, m_ApplicationName ?? String.Empty);
+                    m_ManufacturerName, m_ApplicationName);
             }
             internal set { m_LocalSettingsDirectory = value; }
         }
 
         /// <summary>
-        /// Gets or sets the directory of the templates and media the program ships; by default
-        /// Templates in the program directory.
+        /// Gets the directory of the templates and media the program ships: Templates in the
+        /// program directory.
         /// </summary>
-        public static string TemplatesBaseDirectory
+        private static string TemplatesBaseDirectory
         {
-            get { return m_TemplatesBaseDirectory ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TemplatesDirectoryName); }
-            internal set { m_TemplatesBaseDirectory = value; }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TemplatesDirectoryName); }
         }
 
         /// <summary>
@@ -456,17 +454,12 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Reads a setting of the global settings file; the default while there is no database
-        /// directory.
+        /// Reads a setting of the global settings file.
         /// </summary>
         /// <param name="name">The name of the setting.</param>
         /// <param name="defaultValue">The value when the setting is missing.</param>
         public static T ReadGlobalConfigSetting<T>(string name, T defaultValue)
         {
-            if (String.IsNullOrEmpty(DatabaseDirectory))
-            {
-                return defaultValue;
-            }
             return GlobalSettings.Read(name, defaultValue);
         }
 
@@ -520,20 +513,14 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Gives every control of the type within the element the style of the key, when the
-        /// resources have it.
+        /// Gives every control of the type within the element the style of the key.
         /// </summary>
         /// <param name="target">The element, e.g. a window.</param>
         /// <param name="controlType">The type of the controls.</param>
         /// <param name="styleKey">The key of a style for the type or a base type of it.</param>
         public static void AddControlStyle(FrameworkElement target, Type controlType, string styleKey)
         {
-            Style style = target.TryFindResource(styleKey) as Style;
-
-            if (style != null)
-            {
-                target.Resources[controlType] = new Style(controlType, style);
-            }
+            target.Resources[controlType] = new Style(controlType, (Style)target.FindResource(styleKey));
         }
 
         /// <summary>

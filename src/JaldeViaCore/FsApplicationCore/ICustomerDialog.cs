@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.FsApplicationCore.Objects;
 
 namespace JaldeVia.FsApplicationCore
@@ -11,9 +9,9 @@ namespace JaldeVia.FsApplicationCore
     public interface ICustomerDialog : IFeetScanApplicationDialog
     {
         /// <summary>
-        /// Gets the customer edited, or sets the customer to edit.
+        /// Gets the customer edited.
         /// </summary>
-        Customer Customer { get; set; }
+        Customer Customer { get; }
 
         /// <summary>
         /// Edits the customer.

@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.ImageAcquisition;
 
 namespace JaldeVia.FsApplicationCore

@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.FsApplicationCore.Objects;
 
 namespace JaldeVia.FsApplicationCore
@@ -28,11 +26,6 @@ namespace JaldeVia.FsApplicationCore
         /// Shows a message box with the program name as caption.
         /// </summary>
         DlgResult ShowMessageBox(string text, MsgBoxButtons buttons, MsgBoxIcon icon);
-
-        /// <summary>
-        /// Shows a message box.
-        /// </summary>
-        DlgResult ShowMessageBox(string text, string caption, MsgBoxButtons buttons, MsgBoxIcon icon);
 
         /// <summary>
         /// Shows that the user has to wait; calls nest.

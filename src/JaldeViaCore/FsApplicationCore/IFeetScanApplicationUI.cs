@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using JaldeVia.FsApplicationCore.AddIns;
@@ -11,51 +10,7 @@ namespace JaldeVia.FsApplicationCore
     /// </summary>
     public interface IFeetScanApplicationUI
     {
-        #region IFeetScanApplicationUI Members
-
-        /// <summary>
-        /// Gets the name of the program's maker.
-        /// </summary>
-        string ManufacturerName { get; }
-
-        /// <summary>
-        /// Gets the program's name.
-        /// </summary>
-        string ApplicationName { get; }
-
-        /// <summary>
-        /// Gets the default data directory.
-        /// </summary>
-        string DefaultDataDirectory { get; }
-
-        /// <summary>
-        /// Gets the file name of the default database.
-        /// </summary>
-        string DefaultDatabaseName { get; }
-
-        /// <summary>
-        /// Gets the file name of the licence file.
-        /// </summary>
-        string LicenseFileName { get; }
-
-        #endregion
-
         #region IFeetScanApplication Members
-
-        /// <summary>
-        /// Shows the progress (0 to 100) of a running job.
-        /// </summary>
-        void ShowProgress(int progress, bool finished, bool showProgressWindow);
-
-        /// <summary>
-        /// Shows the customer's name and a text in the window title.
-        /// </summary>
-        void SetWindowTitle(string lastName, string firstName, string text);
-
-        /// <summary>
-        /// Shows the customer's name in the window title.
-        /// </summary>
-        void SetWindowTitle(string lastName, string firstName);
 
         /// <summary>
         /// Shows a text in the window title; null or empty shows the program name alone.
@@ -63,19 +18,9 @@ namespace JaldeVia.FsApplicationCore
         void SetWindowTitle(string windowTitle);
 
         /// <summary>
-        /// Asks for the password while protected mode is on; true when the user may go on.
-        /// </summary>
-        bool CheckProtectedModePermission();
-
-        /// <summary>
         /// Shows the window full screen, with or without protected mode.
         /// </summary>
         void EnterFullscreenMode(bool enableProtectedMode);
-
-        /// <summary>
-        /// Shows the window as a normal window again.
-        /// </summary>
-        void LeaveFullscreenMode(bool disableProtecedMode);
 
         /// <summary>
         /// Gets whether the window is shown full screen.
@@ -138,11 +83,6 @@ namespace JaldeVia.FsApplicationCore
         void PlayMedia(string fileName);
 
         /// <summary>
-        /// Plays media files one after the other.
-        /// </summary>
-        void PlayMedia(IEnumerable<string> fileNames);
-
-        /// <summary>
         /// Closes the window, which ends the program.
         /// </summary>
         void CloseUserInterface();
@@ -151,11 +91,6 @@ namespace JaldeVia.FsApplicationCore
         /// Shows a message box with the program name as caption.
         /// </summary>
         DlgResult ShowMessageBox(string text, MsgBoxButtons buttons, MsgBoxIcon icon);
-
-        /// <summary>
-        /// Shows a message box.
-        /// </summary>
-        DlgResult ShowMessageBox(string text, string caption, MsgBoxButtons buttons, MsgBoxIcon icon);
 
         /// <summary>
         /// Makes the licence dialog.

@@ -1,5 +1,3 @@
-using System;
-
 namespace JaldeVia.FsApplicationCore
 {
     /// <summary>
@@ -18,11 +16,6 @@ namespace JaldeVia.FsApplicationCore
         /// Writes the licence entered, when it is valid, to a licence file.
         /// </summary>
         void SaveLicense(string fileName);
-
-        /// <summary>
-        /// Shows a licence.
-        /// </summary>
-        void SetLicenseInfo(string firstName, string lastName, string eMail, string cpuId, string key);
 
         #endregion
     }

@@ -1,7 +1,3 @@
-using System;
-
-using JaldeVia.ImageAcquisition;
-
 namespace JaldeVia.FsApplicationCore
 {
     /// <summary>
@@ -13,10 +9,5 @@ namespace JaldeVia.FsApplicationCore
         /// Sets the kernel whose settings the dialog shows and saves; set it before showing.
         /// </summary>
         FeetScanApplication CoreApp { set; }
-
-        /// <summary>
-        /// Gets or sets the image filter settings the dialog shows.
-        /// </summary>
-        FsImageFilterSettings ImageFilterSettings { get; set; }
     }
 }

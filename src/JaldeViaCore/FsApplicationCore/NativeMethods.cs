@@ -136,7 +136,7 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         [DllImport("gdi32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool DeleteObject(IntPtr hObject);
+        internal static extern bool DeleteObject(IntPtr hObject);
 
         #endregion
     }

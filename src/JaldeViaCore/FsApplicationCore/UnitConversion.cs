@@ -1,10 +1,8 @@
-using System;
-
 namespace JaldeVia.FsApplicationCore
 {
     /// <summary>
-    /// Converts lengths in millimetres to shoe sizes and back, with the plain formulas of each
-    /// system:
+    /// Converts lengths in millimetres to shoe sizes (and Mondopoint and the raw units back), with
+    /// the plain formulas of each system:
     /// <list type="bullet">
     /// <item>Mondopoint: the length in centimetres (mm / 10), as shoe shops write it (26.5).</item>
     /// <item>European: the length in Paris points of 2/3 cm (mm × 3 / 20).</item>
@@ -131,14 +129,6 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Gets the length of a UK size.
-        /// </summary>
-        public static float UKToMm(float size)
-        {
-            return UsaAndUKToMmRaw(size - m_SizeModifierUK);
-        }
-
-        /// <summary>
         /// Gets the US men's size of a length.
         /// </summary>
         public static float MmToUSAMen(int mm)
@@ -147,27 +137,11 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Gets the length of a US men's size.
-        /// </summary>
-        public static float USAMenToMm(float size)
-        {
-            return UsaAndUKToMmRaw(size - m_SizeModifierUSAMen);
-        }
-
-        /// <summary>
         /// Gets the US women's size of a length.
         /// </summary>
         public static float MmToUSAWomen(int mm)
         {
             return MmToUsaAndUKRaw(mm) + m_SizeModifierUSAWomen;
-        }
-
-        /// <summary>
-        /// Gets the length of a US women's size.
-        /// </summary>
-        public static float USAWomenToMm(float size)
-        {
-            return UsaAndUKToMmRaw(size - m_SizeModifierUSAWomen);
         }
 
         #endregion

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text;
 using System.Windows;
@@ -18,11 +17,6 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         public static string RTFtoPlainText(string rtf)
         {
-            if (String.IsNullOrEmpty(rtf))
-            {
-                return String.Empty;
-            }
-
             FlowDocument document = new FlowDocument();
             TextRange range = new TextRange(document.ContentStart, document.ContentEnd);
 

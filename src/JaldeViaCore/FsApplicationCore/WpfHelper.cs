@@ -21,11 +21,7 @@ namespace JaldeVia.FsApplicationCore
         /// <param name="centerOwner">Whether the window opens in the middle of its owner.</param>
         public static void SetOwnerOrMainWindow(Window window, Window owner = null, bool centerOwner = false)
         {
-            if (window == null)
-            {
-                throw new ArgumentNullException("window");
-            }
-            if (owner == null && Application.Current != null)
+            if (owner == null)
             {
                 owner = Application.Current.MainWindow;
             }

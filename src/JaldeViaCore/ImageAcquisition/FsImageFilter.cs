@@ -127,10 +127,6 @@ namespace JaldeVia.ImageAcquisition
         /// </summary>
         public void ApplyImageCorrectionOnImage(ref Bitmap image, float brightness, float contrast, float saturation)
         {
-            if (image == null)
-            {
-                return;
-            }
             Bitmap corrected;
             using (var attr = new ImageAttributes())
             {

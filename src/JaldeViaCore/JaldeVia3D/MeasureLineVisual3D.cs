@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
@@ -54,7 +53,6 @@ namespace JaldeVia.JaldeVia3D
             m_Line.Diameter = LineDiameterMm / modelScale;
             m_FromPoint.Radius = m_ToPoint.Radius = EndRadiusMm / modelScale;
             m_FromPoint.Center = from;
-            m_Label.Foreground = Brushes.Black;
             this.Children.Add(m_Line);
             this.Children.Add(m_FromPoint);
             this.Material = material;

@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.FsApplicationCore;
 
 namespace JaldeVia

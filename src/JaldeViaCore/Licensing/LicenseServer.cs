@@ -24,11 +24,6 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         internal static void Confirm(string serverUrl, string firstName, string lastName, string eMail, string hardwareId, string key)
         {
-            if (String.IsNullOrWhiteSpace(serverUrl))
-            {
-                throw new InvalidOperationException("No licence server is set.");
-            }
-
             using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, serverUrl))
             {
                 request.Content = new FormUrlEncodedContent(new Dictionary<string, string>

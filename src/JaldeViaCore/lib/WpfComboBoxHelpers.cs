@@ -67,16 +67,11 @@ namespace lib
         }
 
         /// <summary>
-        /// Gives the combo box the program's combo box style, when the resources have it.
+        /// Gives the combo box the program's combo box style.
         /// </summary>
         public static void SetComboBoxStyle(ComboBox comboBox)
         {
-            Style style = comboBox.TryFindResource(ComboBoxStyleKey) as Style;
-
-            if (style != null)
-            {
-                comboBox.Style = style;
-            }
+            comboBox.Style = (Style)comboBox.FindResource(ComboBoxStyleKey);
         }
 
         #endregion

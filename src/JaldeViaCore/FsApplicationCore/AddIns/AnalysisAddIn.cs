@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.Controls.OverlayControls;
 using JaldeVia.FsApplicationCore.Objects;
 
@@ -8,7 +6,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
     /// <summary>
     /// Base of the analysis add-ins: both feet of the current customer with their measured
     /// values. An edited foot image can replace the scanned one for the analysis
-    /// (<see cref="StoreOverrideImage"/>) and be put back (<see cref="RestoreOriginalImage"/>).
+    /// (<see cref="OnStoreOverrideImage"/>) and be put back (<see cref="OnRestoreOriginalImage"/>).
     /// </summary>
     /// <remarks>
     /// The 2D analysis tab. An add-in of another tab deriving from it gives its own
@@ -71,28 +69,6 @@ namespace JaldeVia.FsApplicationCore.AddIns
             {
                 this.UserControl.UpdateUI();
             }
-        }
-
-        #endregion
-
-        #region Public Methods
-
-        /// <summary>
-        /// Lets an edited image of a foot replace the scanned one for the analysis.
-        /// </summary>
-        /// <param name="side">The foot.</param>
-        /// <param name="image">The edited image, with the file it is saved to.</param>
-        public void StoreOverrideImage(Side side, FsImage image)
-        {
-            this.OnStoreOverrideImage(new OverrideImageEventArgs(side, image));
-        }
-
-        /// <summary>
-        /// Puts the scanned image of a foot back in place of an edited one.
-        /// </summary>
-        public void RestoreOriginalImage(Side side)
-        {
-            this.OnRestoreOriginalImage(new RestoreImageEventArgs(side));
         }
 
         #endregion

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using JaldeVia.FsApplicationCore.Objects;
@@ -163,11 +162,6 @@ namespace JaldeVia.FsApplicationCore.AddIns
     /// </summary>
     public interface ICustomerMgmtControl
     {
-        /// <summary>
-        /// Gets the add-in of the view.
-        /// </summary>
-        CustomerMgmtAddIn AddIn { get; }
-
         /// <summary>
         /// Lists the customers again.
         /// </summary>

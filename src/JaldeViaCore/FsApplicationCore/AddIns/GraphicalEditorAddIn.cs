@@ -178,7 +178,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         {
             if (m_PropertyGrid == null)
             {
-                var grid = new System.Windows.Forms.PropertyGrid() { ToolbarVisible = false, HelpVisible = false };
+                System.Windows.Forms.PropertyGrid grid = new System.Windows.Forms.PropertyGrid() { ToolbarVisible = false, HelpVisible = false };
                 m_PropertyGrid = grid;
                 m_LeftEditor = new ShapeEditor(this.PictureBoxLeft, grid);
                 m_RightEditor = new ShapeEditor(this.PictureBoxRight, grid);

@@ -1,5 +1,3 @@
-using System;
-
 using JaldeVia.FsApplicationCore.Objects;
 
 namespace JaldeVia.FsApplicationCore.AddIns

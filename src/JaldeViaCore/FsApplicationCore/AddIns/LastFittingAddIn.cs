@@ -87,7 +87,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         public IEnumerable<LastPaletteItem> GetLastsPaletteItem()
         {
             DataTemplateKey key = new DataTemplateKey(typeof(LastPaletteCategoryItem));
-            if (Application.Current != null && !Application.Current.Resources.Contains(key))
+            if (!Application.Current.Resources.Contains(key))
             {
                 FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
                 text.SetBinding(TextBlock.TextProperty, new Binding("Name"));

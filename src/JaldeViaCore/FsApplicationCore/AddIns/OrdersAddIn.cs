@@ -106,8 +106,8 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
-        /// Gets a new image of the left foot in the saturation and gamma kept by the pressure
-        /// analysis; null without a pressure analysis.
+        /// Gets a new pressure map of the left foot, in the saturation and gamma kept by the
+        /// pressure analysis; null without a pressure analysis.
         /// </summary>
         public Image LeftPressureImage
         {
@@ -115,8 +115,8 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
-        /// Gets a new image of the right foot in the saturation and gamma kept by the pressure
-        /// analysis; null without a pressure analysis.
+        /// Gets a new pressure map of the right foot, in the saturation and gamma kept by the
+        /// pressure analysis; null without a pressure analysis.
         /// </summary>
         public Image RightPressureImage
         {
@@ -347,15 +347,16 @@ namespace JaldeVia.FsApplicationCore.AddIns
         private Image CreatePressureImage(Image footImage)
         {
             Bitmap bitmap = footImage as Bitmap;
-            if (bitmap == null || this.Customer == null || !this.Customer.CurrentScanData.HasPressureAnalysis)
+            if (bitmap == null || !this.Customer.CurrentScanData.HasPressureAnalysis)
             {
                 return null;
             }
+            using (Bitmap map = PressureAnalysisAddIn.CreatePressureMap(bitmap))
             using (ImageAttributes attr = new ImageAttributes())
             {
                 attr.SetColorMatrix(GdiHelpers.CreateCorrectionMatrix(1f, 1f, this.LoadSaturation()));
                 attr.SetGamma(this.LoadGamma());
-                return GdiHelpers.DrawScaled(bitmap, bitmap.Width, bitmap.Height, attr);
+                return GdiHelpers.DrawScaled(map, map.Width, map.Height, attr);
             }
         }
 

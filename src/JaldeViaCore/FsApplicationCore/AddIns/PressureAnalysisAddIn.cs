@@ -151,39 +151,11 @@ namespace JaldeVia.FsApplicationCore.AddIns
             return unchecked((int)0xFF000000) | (red << 16) | (green << 8) | blue;
         }
 
-        #endregion
-
-        #region Private Methods
-
-        /// <summary>
-        /// Shows the pressure map of the foot the picture box shows instead of the foot.
-        /// </summary>
-        private void ShowPressureMap(Side side)
-        {
-            FsPictureBox pictureBox = this.GetPictureBox(side);
-            FsImage foot = pictureBox.Picture;
-            FsImage map = FsImage.IsNullOrEmpty(foot) ? null : new FsImage(CreatePressureMap(foot.Picture), foot.FileName);
-            pictureBox.Picture = map;
-            FsImage previous = (FsImage)(side == Side.Left ? m_LeftMap : m_RightMap);
-            if (previous != null)
-            {
-                previous.Dispose();
-            }
-            if (side == Side.Left)
-            {
-                m_LeftMap = map;
-            }
-            else
-            {
-                m_RightMap = map;
-            }
-        }
-
         /// <summary>
         /// Makes the pressure map of a foot image: the background stays, each pixel of the foot
         /// gets the colour of its brightness within the foot's range of brightness.
         /// </summary>
-        private static Bitmap CreatePressureMap(Bitmap foot)
+        internal static Bitmap CreatePressureMap(Bitmap foot)
         {
             int[] pixels = GdiHelpers.GetArgbPixels(foot);
             float[] brightness = new float[pixels.Length];
@@ -211,6 +183,34 @@ namespace JaldeVia.FsApplicationCore.AddIns
                 }
             }
             return GdiHelpers.CreateBitmap(pixels, foot.Width, foot.Height, foot.HorizontalResolution, foot.VerticalResolution);
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>
+        /// Shows the pressure map of the foot the picture box shows instead of the foot.
+        /// </summary>
+        private void ShowPressureMap(Side side)
+        {
+            FsPictureBox pictureBox = this.GetPictureBox(side);
+            FsImage foot = pictureBox.Picture;
+            FsImage map = FsImage.IsNullOrEmpty(foot) ? null : new FsImage(CreatePressureMap(foot.Picture), foot.FileName);
+            pictureBox.Picture = map;
+            FsImage previous = (FsImage)(side == Side.Left ? m_LeftMap : m_RightMap);
+            if (previous != null)
+            {
+                previous.Dispose();
+            }
+            if (side == Side.Left)
+            {
+                m_LeftMap = map;
+            }
+            else
+            {
+                m_RightMap = map;
+            }
         }
 
         /// <summary>

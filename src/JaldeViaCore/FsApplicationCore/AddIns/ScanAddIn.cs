@@ -143,20 +143,18 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// Asks the foot type and shoe size in the user interface's dialog and, unless it is
         /// cancelled, keeps them as the customer's new scan data (without images).
         /// </summary>
-        /// <returns>False when the dialog was cancelled.</returns>
-        internal static bool SelectFeet(IFeetScanApplicationAddInHost host, Customer customer)
+        internal static void SelectFeet(IFeetScanApplicationAddInHost host, Customer customer)
         {
             ISelectFeetDialog dialog = host.UserInterface.GetSelectFeetDialog();
             if (dialog.ShowDialog() != DlgResult.OK)
             {
-                return false;
+                return;
             }
             ScanData scanData = new ScanData();
             scanData.FootType = dialog.FootType;
             scanData.ShoeSize = dialog.ShoeSize;
             scanData.ShoeSizeUnit = dialog.ShoeSizeUnit;
             KeepScanData(customer, scanData);
-            return true;
         }
 
         #endregion

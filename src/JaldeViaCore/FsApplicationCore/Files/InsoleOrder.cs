@@ -175,7 +175,7 @@ namespace JaldeVia.FsApplicationCore.Files
         /// </summary>
         private static string GetShoeSizeText(ScanData scanData)
         {
-            if (scanData == null || scanData.ShoeSize <= 0f)
+            if (scanData.ShoeSize <= 0f)
             {
                 return string.Empty;
             }
@@ -304,37 +304,16 @@ namespace JaldeVia.FsApplicationCore.Files
             char separator = Global.CsvExportSeparatorChar;
             StringBuilder csv = new StringBuilder();
             FeetScanApplication store = FeetScanApplication.Current;
-            AppendCsvLine(csv, separator, "Date", "Store", "ClientName", "ClientDescription", "ClientIKNo", "SiteInfo", "FirstName", "LastName", "LeftFootType", "RightFootType",
+            FeetScanApplication.AppendCsvLine(csv, separator, "Date", "Store", "ClientName", "ClientDescription", "ClientIKNo", "SiteInfo", "FirstName", "LastName", "LeftFootType", "RightFootType",
                 "Category", "Item", "InsoleType", "ShoeSize", "Quantity", "Annotations");
             foreach (OrderItem item in items)
             {
-                AppendCsvLine(csv, separator, time.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture),
+                FeetScanApplication.AppendCsvLine(csv, separator, time.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture),
                     billingAddress.Name, store.ClientName, store.ClientDescription, store.ClientIKNo, store.SiteInfo, customer.FirstName, customer.LastName, leftFootType, rightFootType,
                     item.CategoryA, item.ItemText, item.InsoleType, item.ShoeSize,
                     item.Quantity.ToString(CultureInfo.InvariantCulture), annotations);
             }
             return csv.ToString();
-        }
-
-        /// <summary>
-        /// Appends one CSV line; a value holding the separator, a quote or a line break is quoted.
-        /// </summary>
-        private static void AppendCsvLine(StringBuilder csv, char separator, params string[] values)
-        {
-            for (int i = 0; i < values.Length; i++)
-            {
-                string value = values[i] ?? string.Empty;
-                if (i > 0)
-                {
-                    csv.Append(separator);
-                }
-                if (value.IndexOfAny(new char[] { separator, '"', '\r', '\n' }) >= 0)
-                {
-                    value = "\"" + value.Replace("\"", "\"\"") + "\"";
-                }
-                csv.Append(value);
-            }
-            csv.Append("\r\n");
         }
 
         private static void AddEntry(ZipArchive zip, string name, byte[] content)

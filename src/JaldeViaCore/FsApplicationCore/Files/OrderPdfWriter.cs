@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
@@ -18,12 +16,6 @@ namespace JaldeVia.FsApplicationCore.Files
 
         private const string FontFamily = "Arial";
         private const double Margin = 50d;
-
-        #endregion
-
-        #region Fields
-
-        private static readonly object m_FontResolverLock = new object();
 
         #endregion
 
@@ -77,12 +69,9 @@ namespace JaldeVia.FsApplicationCore.Files
         /// </summary>
         private static void EnsureFontResolver()
         {
-            lock (m_FontResolverLock)
+            if (GlobalFontSettings.FontResolver == null)
             {
-                if (GlobalFontSettings.FontResolver == null)
-                {
-                    GlobalFontSettings.FontResolver = new OrderFontResolver();
-                }
+                GlobalFontSettings.FontResolver = new OrderFontResolver();
             }
         }
 

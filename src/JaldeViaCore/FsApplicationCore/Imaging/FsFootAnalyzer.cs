@@ -28,10 +28,10 @@ namespace JaldeVia.FsApplicationCore
         #region Constants
 
         /// <summary>The help page names of the measuring lines (a page is "Name.rtf").</summary>
-        internal const string FootLengthName = "FootLength";
-        internal const string BallWidthName = "BallWidth";
-        internal const string HeelWidthName = "HeelWidth";
-        internal const string MidfootWidthName = "MidfootWidth";
+        private const string FootLengthName = "FootLength";
+        private const string BallWidthName = "BallWidth";
+        private const string HeelWidthName = "HeelWidth";
+        private const string MidfootWidthName = "MidfootWidth";
 
         /// <summary>A pixel whose channels all lie this close to the background colour is background.</summary>
         private const int BackgroundTolerance = 24;
@@ -71,12 +71,19 @@ namespace JaldeVia.FsApplicationCore
 
         #endregion
 
-        #region IFootAnalyzer Members
+        #region Properties
 
-        public Side Side
+        /// <summary>
+        /// Gets the foot angle in degrees (heel-to-ball line against the vertical).
+        /// </summary>
+        public float FootAngle
         {
-            get { return m_Side; }
+            get { return m_FootAngle; }
         }
+
+        #endregion
+
+        #region IFootAnalyzer Members
 
         public float FootLength
         {
@@ -101,11 +108,6 @@ namespace JaldeVia.FsApplicationCore
         public float ArchIndex
         {
             get { return m_ArchIndex; }
-        }
-
-        public float FootAngle
-        {
-            get { return m_FootAngle; }
         }
 
         public FootType FootType

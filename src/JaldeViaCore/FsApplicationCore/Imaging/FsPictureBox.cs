@@ -50,17 +50,14 @@ namespace JaldeVia.FsApplicationCore
         #region Properties
 
         /// <summary>
-        /// Gets or sets the side of the foot; the analyzer measures again for the new side.
+        /// Gets or sets the side of the foot, which the analyzer of the foot image uses; set it
+        /// before the image.
         /// </summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Side Side
         {
             get { return m_Side; }
-            set
-            {
-                m_Side = value;
-                this.Picture = m_Picture;
-            }
+            set { m_Side = value; }
         }
 
         /// <summary>
@@ -143,7 +140,7 @@ namespace JaldeVia.FsApplicationCore
             get { return m_OverlayImageText; }
             set
             {
-                m_OverlayImageText = value ?? string.Empty;
+                m_OverlayImageText = value;
                 this.Invalidate();
             }
         }
@@ -233,7 +230,7 @@ namespace JaldeVia.FsApplicationCore
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            if (!m_UseHelpSystem || m_FootAnalyzer == null || FsImage.IsNullOrEmpty(m_Picture) || FeetScanApplication.Current == null)
+            if (!m_UseHelpSystem || m_FootAnalyzer == null || FsImage.IsNullOrEmpty(m_Picture))
             {
                 return;
             }

@@ -18,13 +18,9 @@ namespace JaldeVia.FsApplicationCore
         /// Copies a bitmap into a new 32 bit ARGB bitmap of the same size and resolution.
         /// </summary>
         /// <param name="source">The bitmap to copy.</param>
-        /// <returns>The copy, or null when <paramref name="source"/> is null.</returns>
+        /// <returns>The copy.</returns>
         public static Bitmap CopyBitmap(Bitmap source)
         {
-            if (source == null)
-            {
-                return null;
-            }
             return DrawScaled(source, source.Width, source.Height, null);
         }
 

@@ -1,5 +1,3 @@
-using System;
-
 namespace JaldeVia.FsApplicationCore
 {
     /// <summary>
@@ -7,9 +5,6 @@ namespace JaldeVia.FsApplicationCore
     /// </summary>
     public interface IFootAnalyzer
     {
-        /// <summary>Gets the side of the foot.</summary>
-        Side Side { get; }
-
         /// <summary>Gets the foot length in mm.</summary>
         float FootLength { get; }
 
@@ -24,9 +19,6 @@ namespace JaldeVia.FsApplicationCore
 
         /// <summary>Gets the arch index (midfoot width / ball width).</summary>
         float ArchIndex { get; }
-
-        /// <summary>Gets the foot angle in degrees (heel-to-ball line against the vertical).</summary>
-        float FootAngle { get; }
 
         /// <summary>Gets the foot type given by the arch index.</summary>
         FootType FootType { get; }

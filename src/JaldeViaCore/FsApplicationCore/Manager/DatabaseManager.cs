@@ -17,12 +17,11 @@ namespace JaldeVia.FsApplicationCore.Manager
         /// <param name="type">The kind of database (the program has one: Data).</param>
         /// <param name="sourceFile">The database to copy.</param>
         /// <param name="sourceVersion">The version of the source.</param>
-        /// <param name="targetFile">The copy; its folder is created when missing.</param>
+        /// <param name="targetFile">The copy, in an existing folder.</param>
         /// <param name="targetVersion">The version of the copy.</param>
         /// <param name="overwrite">Replace an existing target file.</param>
         public static void CopyDatabase(DatabaseType type, string sourceFile, int sourceVersion, string targetFile, int targetVersion, bool overwrite)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetFile)));
             File.Copy(sourceFile, targetFile, overwrite);
 
             // The global settings (store data, passwords, licence server) belong to the database.

@@ -21,13 +21,13 @@ namespace JaldeVia.FsApplicationCore.Manager
     /// </summary>
     public static class UpdateManager
     {
-        #region Fields
+        #region Private Fields
 
         private static Version m_CurrentVersion;
 
         #endregion
 
-        #region Properties
+        #region Internal Properties
 
         /// <summary>
         /// The running version: the entry assembly's version unless set.
@@ -36,11 +36,7 @@ namespace JaldeVia.FsApplicationCore.Manager
         {
             get
             {
-                if (m_CurrentVersion != null) return m_CurrentVersion;
-
-                Assembly entryAssembly = Assembly.GetEntryAssembly();
-
-                return entryAssembly != null ? entryAssembly.GetName().Version : new Version(0, 0);
+                return m_CurrentVersion ?? Assembly.GetEntryAssembly().GetName().Version;
             }
             set { m_CurrentVersion = value; }
         }
@@ -51,7 +47,7 @@ namespace JaldeVia.FsApplicationCore.Manager
 
         /// <summary>
         /// Reads the version file and tells whether it names a version newer than the running one.
-        /// Runs on a worker thread at start: a missing address or an unreachable server counts as no
+        /// Runs on a worker thread at start: an unreachable server or a bad version file counts as no
         /// update (the error is logged).
         /// </summary>
         /// <param name="versionInfoUrl">Address of the version file.</param>
@@ -62,8 +58,6 @@ namespace JaldeVia.FsApplicationCore.Manager
         {
             setupFileUrl = null;
             isMandatoryVersion = false;
-
-            if (String.IsNullOrWhiteSpace(versionInfoUrl)) return false;
 
             try
             {
@@ -143,17 +137,6 @@ namespace JaldeVia.FsApplicationCore.Manager
         }
 
         /// <summary>
-        /// Downloads the setup into the given folder, under the file name of its address.
-        /// </summary>
-        /// <returns>The full path of the downloaded file.</returns>
-        internal static string DownloadSetup(string setupFileUrl, string targetDirectory)
-        {
-            Directory.CreateDirectory(targetDirectory);
-
-            return DownloadFile(setupFileUrl, Path.Combine(targetDirectory, Path.GetFileName(new Uri(setupFileUrl).LocalPath)));
-        }
-
-        /// <summary>
         /// Downloads a file to the given path.
         /// </summary>
         /// <returns>The path.</returns>
@@ -167,6 +150,21 @@ namespace JaldeVia.FsApplicationCore.Manager
             }
 
             return targetFile;
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>
+        /// Downloads the setup into the given folder, under the file name of its address.
+        /// </summary>
+        /// <returns>The full path of the downloaded file.</returns>
+        private static string DownloadSetup(string setupFileUrl, string targetDirectory)
+        {
+            Directory.CreateDirectory(targetDirectory);
+
+            return DownloadFile(setupFileUrl, Path.Combine(targetDirectory, Path.GetFileName(new Uri(setupFileUrl).LocalPath)));
         }
 
         #endregion

@@ -178,8 +178,8 @@ namespace JaldeVia.FsApplicationCore.Objects
         /// Decides whether a customer may be saved. An empty customer may not.
         /// </summary>
         /// <param name="customer">The customer to save.</param>
-        /// <param name="checkDuplicateName">For a new customer, ask whether to save it when a
-        /// customer of the same name exists (false when the caller has asked already).</param>
+        /// <param name="checkDuplicateName">Not read: the customer dialog asks about a duplicate
+        /// name itself before it saves.</param>
         /// <param name="checkRequiredNames">Refuse, with a message, a customer without first or
         /// last name.</param>
         public static bool ProceedWithSavingCustomer(Customer customer, bool checkDuplicateName, bool checkRequiredNames)
@@ -193,12 +193,6 @@ namespace JaldeVia.FsApplicationCore.Objects
             {
                 ShowMessage(LngTextProvider.GetText("MessageCustomerDataIncomplete"), MsgBoxButtons.OK, MsgBoxIcon.Warning);
                 return false;
-            }
-
-            if (checkDuplicateName && IsNewCustomer(customer) && CustomerExists(customer.FirstName, customer.LastName))
-            {
-                string text = string.Format(LngTextProvider.GetText("MessageCustomerNameAlreadyExists"), customer.FirstName, customer.LastName, Environment.NewLine);
-                return ShowMessage(text, MsgBoxButtons.YesNo, MsgBoxIcon.Warning) == DlgResult.Yes;
             }
 
             return true;
@@ -358,7 +352,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public void CopyTemporaryFilesToDataDir()
         {
             ScanData scan = this.m_CurrentScanData;
-            if (scan == null || this.CustomerID <= 0)
+            if (scan == null)
             {
                 return;
             }
@@ -426,9 +420,9 @@ namespace JaldeVia.FsApplicationCore.Objects
         /// <returns>Whether the document is done.</returns>
         public bool AskForSettingDocumentIsDone(IFeetScanApplicationAddInHost host, CustomerDocument document, bool askUser)
         {
-            if (document == null || document.IsDone)
+            if (document.IsDone)
             {
-                return document != null;
+                return true;
             }
 
             if (askUser)

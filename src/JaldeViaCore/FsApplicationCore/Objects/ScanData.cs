@@ -118,7 +118,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public string OriginalImageFileName
         {
             get { return this.m_FileNames[OriginalIndex]; }
-            set { this.SetFileName(OriginalIndex, value); }
+            set { this.SetFileNameAt(OriginalIndex, value); }
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public string LeftFootImageFileName
         {
             get { return this.m_FileNames[LeftFootIndex]; }
-            set { this.SetFileName(LeftFootIndex, value); }
+            set { this.SetFileNameAt(LeftFootIndex, value); }
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public string RightFootImageFileName
         {
             get { return this.m_FileNames[RightFootIndex]; }
-            set { this.SetFileName(RightFootIndex, value); }
+            set { this.SetFileNameAt(RightFootIndex, value); }
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public string LeftFootOverrideImageFileName
         {
             get { return this.m_FileNames[LeftFootOverrideIndex]; }
-            set { this.SetFileName(LeftFootOverrideIndex, value); }
+            set { this.SetFileNameAt(LeftFootOverrideIndex, value); }
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         public string RightFootOverrideImageFileName
         {
             get { return this.m_FileNames[RightFootOverrideIndex]; }
-            set { this.SetFileName(RightFootOverrideIndex, value); }
+            set { this.SetFileNameAt(RightFootOverrideIndex, value); }
         }
 
         /// <summary>
@@ -238,7 +238,12 @@ namespace JaldeVia.FsApplicationCore.Objects
         /// </summary>
         internal void SetFileNameAt(int index, string fileName)
         {
-            this.SetFileName(index, fileName);
+            if (this.m_FileNames[index] != fileName)
+            {
+                this.m_FileNames[index] = fileName;
+                // The image is loaded again from the new file.
+                this.m_Images[index] = null;
+            }
         }
 
         /// <summary>
@@ -280,16 +285,6 @@ namespace JaldeVia.FsApplicationCore.Objects
             if (image != null)
             {
                 this.m_HasUnwrittenImages = true;
-            }
-        }
-
-        private void SetFileName(int index, string fileName)
-        {
-            if (this.m_FileNames[index] != fileName)
-            {
-                this.m_FileNames[index] = fileName;
-                // The image is loaded again from the new file.
-                this.m_Images[index] = null;
             }
         }
 

@@ -21,7 +21,7 @@ namespace JaldeVia.FsApplicationCore
         /// <param name="directoryPath">The folder of the category.</param>
         public InsoleCategory(string directoryPath)
         {
-            this.Name = Path.GetFileName(directoryPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            this.Name = Path.GetFileName(directoryPath);
             this.Items = new DirectoryInfo(directoryPath).GetFiles()
                 .Where(file => (file.Attributes & (FileAttributes.Hidden | FileAttributes.System)) == 0)
                 .Select(file => Path.GetFileNameWithoutExtension(file.Name))

@@ -1,5 +1,3 @@
-using System;
-
 namespace JaldeVia.FsApplicationCore
 {
     /// <summary>
@@ -33,18 +31,6 @@ namespace JaldeVia.FsApplicationCore
         /// Gets the text shown for the unit.
         /// </summary>
         public string Text { get; private set; }
-
-        #endregion
-
-        #region Methods
-
-        /// <summary>
-        /// The text shown for the unit.
-        /// </summary>
-        public override string ToString()
-        {
-            return this.Text;
-        }
 
         #endregion
     }
