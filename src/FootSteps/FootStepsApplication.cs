@@ -147,7 +147,8 @@ namespace JaldeVia.FootSteps
                 // broadcast the message to any instances that did make it
                 NativeMethods.PostMessage(NativeMethods.HWND_BROADCAST, m_Message, IntPtr.Zero, IntPtr.Zero);
 
-                // there is another one running, so shutdown
+                // there is another one running, so shutdown without loading the main window
+                this.StartupUri = null;
                 Application.Current.Shutdown();
             }
             else

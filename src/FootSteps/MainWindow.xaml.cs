@@ -129,6 +129,9 @@ namespace JaldeVia.FootSteps
 
             this.CreateLanguageMenuItems();
             LngTextMarkup.TranslateHeaders(this);
+            // The two menus of the fullscreen buttons are held in a property, outside the logical tree.
+            LngTextMarkup.TranslateHeaders(this.InfoMenu);
+            LngTextMarkup.TranslateHeaders(this.FullscreenMenu);
 
             // TouchUI-Modus setzen.
             this.SetTouchUIMode(m_CoreApp.IsTouchUIEnabled, m_CoreApp.TouchUIForceWin7OSK);
@@ -1479,9 +1482,9 @@ namespace JaldeVia.FootSteps
             }
 
             // Add-In an den aktuellen Modus anpassen.
-            if (!this.m_CoreApp.ActiveAddIn.IsActive(this.m_CoreApp.Mode))
+            if (!this.m_CoreApp.ActiveAddIn.IsActive(mode))
             {
-                this.SwitchToFirstAddIn(this.m_CoreApp.Mode);
+                this.SwitchToFirstAddIn(mode);
             }
 
             // Mode must be set before the add-ins and controls are rebuilt, because

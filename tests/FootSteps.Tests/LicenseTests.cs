@@ -56,8 +56,12 @@ namespace FootSteps.Tests
             return key.Generate(firstName, lastName, eMail, hardwareId, String.Format(CultureInfo.InvariantCulture, "{0}", expirationDate));
         }
 
+        /// <summary>
+        /// The trial is given once on a machine: a start after the licence file was deleted opens
+        /// the licence dialog and ends the program while there is no valid licence.
+        /// </summary>
         [Fact]
-        public void FirstStartMakesThirtyDayTrial()
+        public void OnlyTheFirstStartMakesThirtyDayTrial()
         {
             FootStepsCoreApplication kernel = new FootStepsCoreApplication(new LicenseUserInterface());
             string firstName, lastName, eMail, hardwareId, key;
@@ -68,6 +72,13 @@ namespace FootSteps.Tests
             Assert.Equal(30, kernel.CheckLicenseDaysLeft());
             Assert.True(kernel.IsTrialLicense(firstName, lastName, eMail, hardwareId, key));
             Assert.False(kernel.IsFullLicense(firstName, lastName, eMail, hardwareId, key));
+
+            LicenseUserInterface userInterface = new LicenseUserInterface();
+            File.Delete(Global.GetLicenseFilePath());
+
+            Assert.IsType<Exception>(Record.Exception(() => new FootStepsCoreApplication(userInterface).ProcessHeartbeat()));
+            Assert.Equal(new[] { "ShowDialog" }, userInterface.Dialog.Calls);
+            Assert.False(File.Exists(Global.GetLicenseFilePath()));
         }
 
         /// <summary>

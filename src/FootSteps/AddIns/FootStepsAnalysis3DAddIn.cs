@@ -99,6 +99,14 @@ namespace JaldeVia.FootSteps.AddIns
             return "Analysis3DAddIn";
         }
 
+        /// <summary>
+        /// Gets whether the add-in has a tab in the mode: in expert mode only.
+        /// </summary>
+        public override bool IsActive(ApplicationMode mode)
+        {
+            return mode == ApplicationMode.ExpertMode;
+        }
+
         public override FrameworkElement GetUserControl()
         {
             if (m_UserControl == null)

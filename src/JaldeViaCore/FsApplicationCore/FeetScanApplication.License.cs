@@ -64,18 +64,21 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// The licence check at every start. Without a licence file the trial is made. A licence
-        /// that is invalid, of another machine or expired opens the licence dialog; when the
-        /// licence is still not valid after it, this throws, which ends the program.
+        /// The licence check at every start. Without a licence file the trial is made, once on a
+        /// machine: the global settings beside the database keep the hardware ids that have had it.
+        /// A licence that is missing, invalid, of another machine or expired opens the licence
+        /// dialog; when the licence is still not valid after it, this throws, which ends the program.
         /// </summary>
         public void ProcessHeartbeat()
         {
             string fileName = Global.GetLicenseFilePath();
+            string trialSetting = "TrialGiven_" + this.GetHardwareId();
             string reason;
 
-            if (!File.Exists(fileName))
+            if (!File.Exists(fileName) && !Global.ReadGlobalConfigSetting(trialSetting, false))
             {
                 this.CreateTrialLicense();
+                Global.SaveGlobalConfigSetting(trialSetting, true);
             }
 
             if (this.CheckLicense(fileName, out reason)) return;

@@ -90,6 +90,14 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
+        /// Gets whether the add-in has a tab in the mode: in expert mode only.
+        /// </summary>
+        public override bool IsActive(ApplicationMode mode)
+        {
+            return mode == ApplicationMode.ExpertMode;
+        }
+
+        /// <summary>
         /// Shows the feet of the customer's scan to place shapes on (the shapes placed stay while
         /// the scan is the same), and the scan's saturation and annotations.
         /// </summary>

@@ -52,6 +52,14 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
+        /// Gets whether the user can hide the add-in: it can, in every mode.
+        /// </summary>
+        public override bool IsOptional()
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Shows the customer's feet, under the last chosen, and their shoe sizes and ball widths.
         /// </summary>
         public override void SetCustomer(Customer customer)

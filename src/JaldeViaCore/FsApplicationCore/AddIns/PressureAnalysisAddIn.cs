@@ -71,6 +71,14 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
+        /// Gets whether the user can hide the add-in: it can, in every mode.
+        /// </summary>
+        public override bool IsOptional()
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Shows the pressure maps of the customer's feet in the gamma and saturation kept with
         /// the scan data, else in the program's defaults (the default pressure value 0 to 100, 50
         /// for no change, is the saturation 0 to 2).
