@@ -84,6 +84,8 @@ namespace JaldeVia
             int totalHeight = (int)(SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight - this.Height - vertAdjustment);
 
             // keep help window within desktop area
+            // (Manual, since CenterOwner would win over Left and Top)
+            WindowStartupLocation = WindowStartupLocation.Manual;
 
             Left = Math.Min(Math.Max(SystemParameters.VirtualScreenLeft, left), totalWidth);
             Top = Math.Min(Math.Max(SystemParameters.VirtualScreenTop, top), totalHeight);

@@ -88,15 +88,24 @@ namespace FootSteps.Tests
             Assert.Null(message);
         }
 
+        /// <summary>
+        /// "No scan" keeps its result without images; the orders tab takes it, the other feet tabs
+        /// don't.
+        /// </summary>
         [Fact]
         public void NoScanKeepsTheChosenFootTypeAndShoeSize()
         {
             Customer customer = SaveNew("Anna", "Miller", false);
+            string message;
             m_UserInterface.Dialog.FootType = FootType.ClassicHighArch;
             m_UserInterface.Dialog.ShoeSize = 8.5f;
             m_UserInterface.Dialog.ShoeSizeUnit = ShoeSizeUnit.UKshoeSize;
+            Assert.False(OrdersAddIn.ValidateScanResult(customer, out message));
 
             ScanAddIn.SelectFeet(m_Kernel, customer);
+
+            Assert.True(OrdersAddIn.ValidateScanResult(customer, out message));
+            Assert.False(FsPictureBoxAddIn.ValidateFootImages(customer, out message));
 
             ScanData kept = Customer.Load(customer.CustomerID).GetAllScanData().Single();
             Assert.Equal(FootType.ClassicHighArch, kept.FootType);

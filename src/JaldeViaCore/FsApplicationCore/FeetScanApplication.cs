@@ -833,6 +833,11 @@ namespace JaldeVia.FsApplicationCore
             IProgramSettingsDialog dialog = m_UserInterface.GetDatabaseSettingsDialog();
             dialog.CoreApp = this;
             dialog.ShowDialog();
+            // The open add-in shows its customer again, measured with the settings saved.
+            if (m_ActiveAddIn != null)
+            {
+                m_ActiveAddIn.SetCustomer(m_ActiveAddIn.GetCustomer());
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using JaldeVia.FsApplicationCore.AddIns;
 using JaldeVia.FsApplicationCore.Objects;
 
 namespace JaldeVia.FsApplicationCore
@@ -21,6 +22,11 @@ namespace JaldeVia.FsApplicationCore
         /// Makes the customer the current one and hands it to the active add-in.
         /// </summary>
         void SetCustomer(Customer customer);
+
+        /// <summary>
+        /// Gets the add-in with the name; null when there is none.
+        /// </summary>
+        IFeetScanApplicationAddIn GetAddIn(string name);
 
         /// <summary>
         /// Shows a message box with the program name as caption.

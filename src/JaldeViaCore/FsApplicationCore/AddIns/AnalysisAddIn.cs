@@ -54,6 +54,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         public override void SetCustomer(Customer customer)
         {
             base.SetCustomer(customer);
+            this.UpdateRestoreMenus();
             if (customer != null && this.UserControl != null)
             {
                 this.UserControl.DisplayMeasuredValues();
@@ -73,6 +74,20 @@ namespace JaldeVia.FsApplicationCore.AddIns
 
         #endregion
 
+        #region Internal Methods
+
+        /// <summary>
+        /// Shows the customer's feet with the edited image of a foot, which replaces the scanned
+        /// one for the analysis (see <see cref="OnStoreOverrideImage"/>).
+        /// </summary>
+        internal void StoreOverrideImage(Customer customer, Side side, FsImage image)
+        {
+            this.SetCustomer(customer);
+            this.OnStoreOverrideImage(new OverrideImageEventArgs(side, image));
+        }
+
+        #endregion
+
         #region Protected Methods
 
         /// <summary>
@@ -83,6 +98,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         {
             this.SetOverrideImage(eventArgs.Side, eventArgs.Image);
             this.GetPictureBox(eventArgs.Side).Picture = eventArgs.Image;
+            this.UpdateRestoreMenus();
         }
 
         /// <summary>
@@ -94,6 +110,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
             this.SetOverrideImage(eventArgs.Side, null);
             ScanData scan = this.Customer.CurrentScanData;
             this.GetPictureBox(eventArgs.Side).Picture = eventArgs.Side == Side.Left ? scan.LeftFootImage : scan.RightFootImage;
+            this.UpdateRestoreMenus();
         }
 
         #endregion
@@ -111,6 +128,28 @@ namespace JaldeVia.FsApplicationCore.AddIns
                 this.Customer.CurrentScanData.RightFootOverrideImage = image;
             }
             this.SaveCurrentScanData();
+        }
+
+        /// <summary>
+        /// Gives the picture box of each foot that shows an edited image a context menu that
+        /// restores the scanned one (<see cref="OnRestoreOriginalImage"/>); the others get none.
+        /// </summary>
+        private void UpdateRestoreMenus()
+        {
+            foreach (Side side in new[] { Side.Left, Side.Right })
+            {
+                ScanData scan = this.Customer == null ? null : this.Customer.CurrentScanData;
+                FsImage edited = scan == null ? null : (side == Side.Left ? scan.LeftFootOverrideImage : scan.RightFootOverrideImage);
+                System.Windows.Forms.ContextMenuStrip menu = null;
+                if (edited != null)
+                {
+                    Side restoredSide = side;
+                    menu = new System.Windows.Forms.ContextMenuStrip();
+                    menu.Items.Add(LngTextProvider.GetText("MenuItem_RestoreScannedImage"), null,
+                        (sender, e) => this.OnRestoreOriginalImage(new RestoreImageEventArgs(restoredSide)));
+                }
+                this.GetPictureBox(side).ContextMenuStrip = menu;
+            }
         }
 
         #endregion

@@ -110,7 +110,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// <summary>
         /// Gets the analyzer of the foot shown; null when the foot has no image.
         /// </summary>
-        public IFootAnalyzer GetAnalyzer(Side side)
+        public virtual IFootAnalyzer GetAnalyzer(Side side)
         {
             return this.GetPictureBox(side).FootAnalyzer;
         }

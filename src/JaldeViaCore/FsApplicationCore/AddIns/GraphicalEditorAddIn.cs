@@ -206,17 +206,9 @@ namespace JaldeVia.FsApplicationCore.AddIns
             {
                 return;
             }
-            ScanData scan = this.Customer.CurrentScanData;
             string fileName = Customer.GetImageFileName(Global.CustomerScansDirectory, this.Customer, side, DateTime.UtcNow);
             FsImage image = new FsImage(editor.CreateEditedBitmap(false), fileName);
-            if (side == Side.Left)
-            {
-                scan.LeftFootOverrideImage = image;
-            }
-            else
-            {
-                scan.RightFootOverrideImage = image;
-            }
+            ((AnalysisAddIn)this.AddInHost.GetAddIn("AnalysisAddIn")).StoreOverrideImage(this.Customer, side, image);
         }
 
         #endregion

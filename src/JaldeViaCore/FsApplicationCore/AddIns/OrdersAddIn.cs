@@ -180,8 +180,25 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
+        /// The add-in needs a customer with a scan of both feet or a "No scan" result.
+        /// </summary>
+        public override bool ValidateRequiredData(Customer customer, out string message)
+        {
+            return ValidateScanResult(customer, out message);
+        }
+
+        /// <summary>
+        /// Gets the analyzer of the foot shown; for a "No scan" result (no images), one with the
+        /// foot type chosen.
+        /// </summary>
+        public override IFootAnalyzer GetAnalyzer(Side side)
+        {
+            return base.GetAnalyzer(side) ?? new FsFootAnalyzer(this.Customer.CurrentScanData.FootType, side);
+        }
+
+        /// <summary>
         /// Hands the customer to the add-in; another customer than before starts a new order. The
-        /// view shows the customer when both feet were scanned.
+        /// view shows the customer when both feet were scanned or "No scan" was chosen.
         /// </summary>
         public override void SetCustomer(Customer customer)
         {
@@ -196,7 +213,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
             }
 
             string message;
-            if (this.UserControl != null && ValidateFootImages(customer, out message))
+            if (this.UserControl != null && ValidateScanResult(customer, out message))
             {
                 this.UserControl.Initialize(customer);
             }
@@ -302,6 +319,24 @@ namespace JaldeVia.FsApplicationCore.AddIns
                 Global.ExecuteFile(fileName);
             }
             return fileName;
+        }
+
+        #endregion
+
+        #region Internal Methods
+
+        /// <summary>
+        /// Gets whether the customer's current scan data holds both feet or the foot type of a
+        /// "No scan" result; otherwise <paramref name="message"/> says that a scan is needed.
+        /// </summary>
+        internal static bool ValidateScanResult(Customer customer, out string message)
+        {
+            if (customer != null && customer.CurrentScanData.FootType != FootType.Unknown)
+            {
+                message = null;
+                return true;
+            }
+            return ValidateFootImages(customer, out message);
         }
 
         #endregion

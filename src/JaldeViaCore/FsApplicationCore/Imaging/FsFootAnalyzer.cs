@@ -69,6 +69,17 @@ namespace JaldeVia.FsApplicationCore
             }
         }
 
+        /// <summary>
+        /// Takes the foot type chosen without a scan ("No scan"); the measures are zero.
+        /// </summary>
+        /// <param name="footType">The foot type.</param>
+        /// <param name="side">The side of the foot.</param>
+        public FsFootAnalyzer(FootType footType, Side side)
+        {
+            m_Side = side;
+            m_FootType = footType;
+        }
+
         #endregion
 
         #region Properties

@@ -245,7 +245,8 @@ namespace JaldeVia.FsApplicationCore
                 {
                     Point screen = this.PointToScreen(e.Location);
                     string path = Path.Combine(FsHelpProvider.HelpDirectory, line.Name + ".rtf");
-                    FeetScanApplication.Current.UserInterface.ShowHelpWindow(screen.X, screen.Y, path);
+                    // WPF places windows in device-independent units of 1/96 inch.
+                    FeetScanApplication.Current.UserInterface.ShowHelpWindow(screen.X * 96 / this.DeviceDpi, screen.Y * 96 / this.DeviceDpi, path);
                     return;
                 }
             }
