@@ -419,21 +419,22 @@ namespace JaldeVia.FootSteps.AddIns
         /// <summary>
         /// The left camera gets negated Y and Z angles, so the two feet are seen as mirror images.
         /// Example: the default view (-15, 45, 0) uses Y = 45 on the right and Y = -45 on the left.
-        /// The look direction is the negated position, so each camera aims at the world origin.
+        /// The look direction is the negated position, so each camera aims at the world origin,
+        /// and the up direction is turned with the position, so it is never parallel to the look.
         /// Zoom and camera move both run over 1000 ms.
         /// </summary>
         private void MoveCameras(double rotationX, double rotationY, double rotationZ)
         {
             this.leftViewport3D.ZoomExtents(1000);
             
-            var posLeft = this.GetCameraPosition(this.leftCamera, rotationX, -rotationY, -rotationZ);
+            var posLeft = this.GetCameraPosition(this.leftCamera, rotationX, -rotationY, -rotationZ, out Vector3D upLeft);
             var lookLeft = posLeft.ToVector3D() * -1.0;
-            CameraHelper.AnimateTo(leftCamera, posLeft, lookLeft, FootStepsAnalysis3DAddIn.DefaultCameraUpDirection, 1000);
+            CameraHelper.AnimateTo(leftCamera, posLeft, lookLeft, upLeft, 1000);
 
             this.rightViewport3D.ZoomExtents(1000);
-            var posRight = GetCameraPosition(this.rightCamera, rotationX, rotationY, rotationZ);
+            var posRight = GetCameraPosition(this.rightCamera, rotationX, rotationY, rotationZ, out Vector3D upRight);
             var lookRight = posRight.ToVector3D() * -1.0;
-            CameraHelper.AnimateTo(rightCamera, posRight, lookRight, FootStepsAnalysis3DAddIn.DefaultCameraUpDirection, 1000);
+            CameraHelper.AnimateTo(rightCamera, posRight, lookRight, upRight, 1000);
         }
 
         /// <summary>
@@ -441,9 +442,9 @@ namespace JaldeVia.FootSteps.AddIns
         /// current distance from CenterOfOrigin to the camera, is turned about X, then Y, then Z,
         /// each about CenterOfOrigin. Only the distance of the current position is kept, not its
         /// direction. Example with the centre at the origin: d = 10 and angles (0, 90, 0) move (0,
-        /// 0, 10) to (10, 0, 0).
+        /// 0, 10) to (10, 0, 0). The up direction is DefaultCameraUpDirection turned alike.
         /// </summary>
-        private Point3D GetCameraPosition(PerspectiveCamera camera, double angleX, double angleY, double angleZ)
+        private Point3D GetCameraPosition(PerspectiveCamera camera, double angleX, double angleY, double angleZ, out Vector3D upDirection)
         {
             var camPt = camera.Position;
 
@@ -451,6 +452,7 @@ namespace JaldeVia.FootSteps.AddIns
             matrix.RotateAt(new Quaternion(new Vector3D(1, 0, 0), angleX), FootStepsAnalysis3DAddIn.CenterOfOrigin);
             matrix.RotateAt(new Quaternion(new Vector3D(0, 1, 0), angleY), FootStepsAnalysis3DAddIn.CenterOfOrigin);
             matrix.RotateAt(new Quaternion(new Vector3D(0, 0, 1), angleZ), FootStepsAnalysis3DAddIn.CenterOfOrigin);
+            upDirection = matrix.Transform(FootStepsAnalysis3DAddIn.DefaultCameraUpDirection);
                                     
             var res = matrix.Transform(new Point3D(0, 0, FootStepsAnalysis3DAddIn.CenterOfOrigin.DistanceTo(camPt)));
             return res;
@@ -1242,7 +1244,7 @@ namespace JaldeVia.FootSteps.AddIns
         /// again.
         /// </summary>
         private void MoveCamerasToSole() { this.SetCameraEnabledState(false); this.MoveCameras(90, 0, 0); }
-        private void MoveCamerasToHeel() { this.SetCameraEnabledState(true); this.MoveCameras(180, 0, 0); }
+        private void MoveCamerasToHeel() { this.SetCameraEnabledState(true); this.MoveCameras(0, 180, 0); }
 
         /// <summary>
         /// Steuert Bewegung und Rotation der Kameras inabhängig von der 3D-Kontrolle auf dem jeweiligen Controlpanel

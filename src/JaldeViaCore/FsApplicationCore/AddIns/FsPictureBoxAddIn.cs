@@ -140,11 +140,12 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
-        /// Gets the saturation kept with the current scan data; 1 when none was kept.
+        /// Gets the saturation kept with the current scan data; when none was kept, the shop's
+        /// default pressure value (0 to 100, 50 for no change) as a saturation (0 to 2).
         /// </summary>
         public float LoadSaturation()
         {
-            return this.Customer.CurrentScanData.Saturation ?? 1f;
+            return this.Customer.CurrentScanData.Saturation ?? FeetScanApplication.Current.DefaultPressureValue / 50f;
         }
 
         /// <summary>
@@ -157,11 +158,12 @@ namespace JaldeVia.FsApplicationCore.AddIns
         }
 
         /// <summary>
-        /// Gets the gamma kept with the current scan data; 1 when none was kept.
+        /// Gets the gamma kept with the current scan data; the shop's default contrast value when
+        /// none was kept.
         /// </summary>
         public float LoadGamma()
         {
-            return this.Customer.CurrentScanData.Gamma ?? 1f;
+            return this.Customer.CurrentScanData.Gamma ?? FeetScanApplication.Current.DefaultContrastValue;
         }
 
         /// <summary>

@@ -72,8 +72,8 @@ namespace JaldeVia.FsApplicationCore.AddIns
 
         /// <summary>
         /// Shows the pressure maps of the customer's feet in the gamma and saturation kept with
-        /// the scan data, else in the program's defaults (the default pressure value 0 to 100, 50
-        /// for no change, is the saturation 0 to 2).
+        /// the scan data, else in the shop's defaults (<see cref="FsPictureBoxAddIn.LoadGamma"/>,
+        /// <see cref="FsPictureBoxAddIn.LoadSaturation"/>).
         /// </summary>
         public override void SetCustomer(Customer customer)
         {
@@ -82,8 +82,7 @@ namespace JaldeVia.FsApplicationCore.AddIns
             this.ShowPressureMap(Side.Right);
             if (customer != null && this.UserControl != null)
             {
-                this.UserControl.InitValues(customer.CurrentScanData.Gamma ?? FeetScanApplication.Current.DefaultContrastValue,
-                    customer.CurrentScanData.Saturation ?? FeetScanApplication.Current.DefaultPressureValue / 50f);
+                this.UserControl.InitValues(this.LoadGamma(), this.LoadSaturation());
             }
         }
 
