@@ -375,11 +375,16 @@ namespace JaldeVia.FootSteps
         /// <summary>
         /// Keeps digits, punctuation and control characters. For example, "12.a05.1990" becomes
         /// "12.05.1990". The filtered text passes the filter unchanged, so writing it back does not
-        /// strip anything further.
+        /// strip anything further. The record's value, set before the dialog is loaded, is kept as
+        /// stored.
         /// </summary>
         private void txtDateOfBirth_TextChanged(object sender, TextChangedEventArgs e)
         {
             var tb = sender as TextBox;
+            if (!tb.IsLoaded)
+            {
+                return;
+            }
             var selectionStart = tb.SelectionStart;
             var selectionLength = tb.SelectionLength;
 
@@ -403,11 +408,16 @@ namespace JaldeVia.FootSteps
 
         /// <summary>
         /// Digits and control characters only. For example, "D-12345" becomes "12345", and letters
-        /// and spaces are dropped.
+        /// and spaces are dropped. The record's value, set before the dialog is loaded, is kept as
+        /// stored.
         /// </summary>
         private void txtZipCode_TextChanged(object sender, TextChangedEventArgs e)
         {
             var tb = sender as TextBox;
+            if (!tb.IsLoaded)
+            {
+                return;
+            }
             var selectionStart = tb.SelectionStart;
             var selectionLength = tb.SelectionLength;
 
