@@ -147,13 +147,14 @@ namespace JaldeVia.FootSteps
                 // broadcast the message to any instances that did make it
                 NativeMethods.PostMessage(NativeMethods.HWND_BROADCAST, m_Message, IntPtr.Zero, IntPtr.Zero);
 
-                // there is another one running, so shutdown without loading the main window
-                this.StartupUri = null;
+                // there is another one running, so shutdown
                 Application.Current.Shutdown();
             }
             else
             {
                 base.OnStartup(e);
+                // Only the first instance loads the main window, once this method has returned.
+                this.StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
 
                 FeetScanApplication.LoadDatabaseSettings();
 
