@@ -198,13 +198,16 @@ namespace JaldeVia
         }
 
         /// <summary>
-        /// Replaces a customizable text in every language, in the global settings.
+        /// Replaces a customizable text in every language, in the global settings; a text equal to
+        /// the current language's own text is no replacement.
         /// </summary>
         /// <param name="name">The name of the text.</param>
         /// <param name="value">The new text, or null for the text of the language again.</param>
         public static void SetCustomizableText(string name, string value)
         {
-            Global.SaveGlobalConfigSetting(name, value);
+            string text;
+
+            Global.SaveGlobalConfigSetting(name, (TryGetText(m_CurrentLanguage, name, out text) || TryGetText(FallbackLanguage, name, out text)) && text == value ? null : value);
         }
 
         /// <summary>

@@ -76,8 +76,12 @@ namespace FootSteps.Tests
         }
 
         [Fact]
-        public void RestoredBackupGivesBackTheCustomers()
+        public void RestoredBackupGivesBackTheCustomersAndTheGlobalSettings()
         {
+            // The database and its settings file outside the data folders, as the program keeps them.
+            Global.DatabaseDirectory = Path.Combine(m_Folder, "Database");
+            Database.EnsureDefaultDatabase();
+            Global.SaveGlobalConfigSetting("ClientName", "Stride Shop");
             SaveNew("Anna", "Berg");
             Customer removed = SaveNew("Carl", "Dorn");
             string scan = Path.Combine(Global.CustomerScansDirectory, "1_Left.png");
@@ -88,10 +92,12 @@ namespace FootSteps.Tests
             Customer.Delete(removed.CustomerID);
             SaveNew("Eva", "Fink");
             File.Delete(scan);
+            Global.SaveGlobalConfigSetting("ClientName", "Other Shop");
             FeetScanApplication.RestoreBackupArchive(archive);
 
             Assert.Equal(new[] { "Berg", "Dorn" }, Customer.GetCustomers(false).Select(c => c.LastName));
             Assert.Equal("left foot", File.ReadAllText(scan));
+            Assert.Equal("Stride Shop", Global.ReadGlobalConfigSetting("ClientName", ""));
         }
 
         [Fact]

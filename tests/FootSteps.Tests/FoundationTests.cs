@@ -120,6 +120,9 @@ namespace FootSteps.Tests
 
             LngTextProvider.SetCustomizableText("TextCushion", null);
             Assert.Equal("Cushion", LngTextProvider.GetText("TextCushion"));
+            // The language's own text, saved as shown, is no replacement.
+            LngTextProvider.SetCustomizableText("TextCushion", "Cushion");
+            Assert.Null(Global.ReadGlobalConfigSetting<string>("TextCushion", null));
             Assert.Equal(22, new System.Collections.Generic.List<string>(LngTextProvider.GetCustomizableTextNames()).Count);
         }
 

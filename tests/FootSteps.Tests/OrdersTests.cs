@@ -114,6 +114,13 @@ namespace FootSteps.Tests
             Assert.Contains(@"M\u252?ller", rtf);
             Assert.Contains("Springfield", rtf);
             Assert.Contains(": 330123456", rtf);
+            // Saved, then sent within a second: the orders already written keep their files.
+            for (int seconds = 0; seconds < 3; seconds++)
+            {
+                File.WriteAllText(Path.Combine(Global.OrdersStorageDirectory, InsoleOrder.GetFileName(customer, DateTime.Now.AddSeconds(seconds), ".fsdx")), "kept");
+            }
+            string again = order.Write(customer, kernel.BillingAddress, null, "Normal foot", "Flat foot", order.Items, null, null, out rtf, out csv, out pdf);
+            Assert.NotEqual("kept", File.ReadAllText(again));
         }
 
         [Fact]

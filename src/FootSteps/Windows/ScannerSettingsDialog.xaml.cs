@@ -716,13 +716,13 @@ namespace JaldeVia.FootSteps.Windows
 						{
 							#region Dual Scanning
 							string fileExtension = System.IO.Path.GetExtension(tmpFileName);
-							string filename = System.IO.Path.GetFileNameWithoutExtension(tmpFileName);
+							string filename = System.IO.Path.ChangeExtension(tmpFileName, null);
 							ScannerDriverInfo scannerDriverLeft;
 							ScannerDriverInfo scannerDriverRight;
 							m_CoreApp.GetScannerDriver(out scannerDriverLeft, out scannerDriverRight);
 							var tmpScannerDevice = new DualScannerDevice(scannerDriverLeft, scannerDriverRight);
-							// For a temporary name of scan.bmp, the two files are scan_Left.bmp
-							// and scan_Right.bmp, each passed through GetFullPath.
+							// For a temporary file scan.bmp, the two files are scan_Left.bmp
+							// and scan_Right.bmp beside it.
 							tmpScannerDevice.FileNameLeft = System.IO.Path.GetFullPath(filename + "_Left" + fileExtension);
 							tmpScannerDevice.FileNameRight = System.IO.Path.GetFullPath(filename + "_Right" + fileExtension);
 							tmpScannerDevice.Scan(FeetScanApplication.LogMessage);

@@ -149,7 +149,8 @@ namespace JaldeVia.FsApplicationCore
         #region Private Methods
 
         /// <summary>
-        /// Shows a changed display setting in the active add-in's view.
+        /// Shows a changed display setting, or data changed by a data job, in the active add-in's
+        /// view.
         /// </summary>
         private void UpdateActiveAddIn()
         {

@@ -26,6 +26,11 @@ namespace JaldeVia.FsApplicationCore
         /// </summary>
         private const string BackupDatabaseFolder = "Database";
 
+        /// <summary>
+        /// The global settings file beside the database, kept in the archive's database folder.
+        /// </summary>
+        private const string BackupSettingsFile = "settings.xml";
+
         #endregion
 
         #region Data Jobs
@@ -115,7 +120,7 @@ namespace JaldeVia.FsApplicationCore
 
         /// <summary>
         /// Restores a backup archive the user picks, after asking; the current customer is then
-        /// taken from the restored database.
+        /// taken from the restored database and the active add-in's view shown again.
         /// </summary>
         public void RestoreBackup()
         {
@@ -133,11 +138,13 @@ namespace JaldeVia.FsApplicationCore
             Customer customer = this.Customer != null && this.Customer.CustomerID > 0 ? Customer.Load(this.Customer.CustomerID) : null;
 
             this.SetCustomer(customer ?? Customer.CreateTemporary(String.Empty, String.Empty));
+            this.UpdateActiveAddIn();
             this.ShowMessageBox(LngTextProvider.GetText("MessageBackupRestored"), MsgBoxButtons.OK, MsgBoxIcon.Information);
         }
 
         /// <summary>
-        /// Imports the customers and their scans from another database the user picks.
+        /// Imports the customers and their scans from another database the user picks; the active
+        /// add-in's view is then shown again.
         /// </summary>
         /// <param name="newDataOnly">Only customers whose first and last name are not present yet.</param>
         public void ImportData(bool newDataOnly)
@@ -153,6 +160,7 @@ namespace JaldeVia.FsApplicationCore
             {
                 this.ShowMessageBox(String.Format(LngTextProvider.GetText("MessageDataImported"), count), MsgBoxButtons.OK, MsgBoxIcon.Information);
             }
+            this.UpdateActiveAddIn();
         }
 
         #endregion
@@ -238,14 +246,16 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Writes the database (folder "Database") and the data folders (each under its own name; a
-        /// folder inside another goes with that one) into a new archive in
+        /// Writes the database with the global settings file beside it (folder "Database") and the
+        /// data folders (each under its own name; a folder inside another goes with that one) into
+        /// a new archive in
         /// <see cref="Global.BackupDirectory"/>. Files lying in the backup folder itself are left out.
         /// </summary>
         /// <returns>The archive's path.</returns>
         internal static string CreateBackupArchive()
         {
             string databaseFile = Path.GetFullPath(Global.GetDataDBFile(Global.DatabaseVersion));
+            string settingsFile = Path.Combine(Path.GetDirectoryName(databaseFile), BackupSettingsFile);
             string backupDirectory = Path.GetFullPath(Global.BackupDirectory);
 
             Directory.CreateDirectory(backupDirectory);
@@ -256,6 +266,7 @@ namespace JaldeVia.FsApplicationCore
             using (ZipArchive zip = ZipFile.Open(archive, ZipArchiveMode.Create))
             {
                 zip.CreateEntryFromFile(databaseFile, BackupDatabaseFolder + "/" + Path.GetFileName(databaseFile));
+                if (File.Exists(settingsFile)) zip.CreateEntryFromFile(settingsFile, BackupDatabaseFolder + "/" + BackupSettingsFile);
 
                 List<KeyValuePair<string, string>> folders = GetBackupFolders().ToList();
 
@@ -271,7 +282,7 @@ namespace JaldeVia.FsApplicationCore
                     {
                         string fullName = Path.GetFullPath(file);
 
-                        if (SamePath(fullName, databaseFile) || SamePath(Path.GetDirectoryName(fullName), backupDirectory)) continue;
+                        if (SamePath(fullName, databaseFile) || SamePath(fullName, settingsFile) || SamePath(Path.GetDirectoryName(fullName), backupDirectory)) continue;
 
                         zip.CreateEntryFromFile(fullName, folder.Key + "/" + Path.GetRelativePath(folder.Value, fullName).Replace('\\', '/'));
                     }
@@ -282,8 +293,9 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Restores a backup archive: the database replaces the current one, the files go into the
-        /// current data folders (files of the same name are replaced).
+        /// Restores a backup archive: the database replaces the current one, the global settings
+        /// file the one beside it, the files go into the current data folders (files of the same
+        /// name are replaced).
         /// </summary>
         internal static void RestoreBackupArchive(string archive)
         {
@@ -308,6 +320,7 @@ namespace JaldeVia.FsApplicationCore
                     if (key == BackupDatabaseFolder)
                     {
                         target = Path.GetFullPath(Global.GetDataDBFile(Global.DatabaseVersion));
+                        if (entry.Name == BackupSettingsFile) target = Path.Combine(Path.GetDirectoryName(target), BackupSettingsFile);
                     }
                     else
                     {

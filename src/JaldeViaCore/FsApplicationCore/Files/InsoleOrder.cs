@@ -108,7 +108,8 @@ namespace JaldeVia.FsApplicationCore.Files
         }
 
         /// <summary>
-        /// Writes the order: the PDF and the archive in <see cref="Global.OrdersStorageDirectory"/>.
+        /// Writes the order: the PDF and the archive in <see cref="Global.OrdersStorageDirectory"/>,
+        /// under a name no earlier order of the customer has.
         /// The archive holds the order as RTF, CSV and PDF, the foot images of the customer's
         /// scan data (the edited ones where there are) and the pressure images given; it becomes
         /// the <see cref="LastDocument"/> of the customer.
@@ -135,6 +136,12 @@ namespace JaldeVia.FsApplicationCore.Files
             string directory = Global.OrdersStorageDirectory;
             Directory.CreateDirectory(directory);
             string archivePath = Path.Combine(directory, GetFileName(customer, time, ArchiveExtension));
+            // An order of the customer already written in this second keeps its files: this one
+            // takes the name of the next free second.
+            for (int seconds = 1; File.Exists(archivePath); seconds++)
+            {
+                archivePath = Path.Combine(directory, GetFileName(customer, time.AddSeconds(seconds), ArchiveExtension));
+            }
             pdfFilePath = Path.ChangeExtension(archivePath, ".pdf");
 
             string title = string.Format("{0} {1}", LngTextProvider.GetText("LabelInsoleOrderFor").Trim(), customer.FullName);
