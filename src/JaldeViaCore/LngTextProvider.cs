@@ -207,7 +207,11 @@ namespace JaldeVia
         {
             string text;
 
-            Global.SaveGlobalConfigSetting(name, (TryGetText(m_CurrentLanguage, name, out text) || TryGetText(FallbackLanguage, name, out text)) && text == value ? null : value);
+            if ((TryGetText(m_CurrentLanguage, name, out text) || TryGetText(FallbackLanguage, name, out text)) && text == value)
+            {
+                value = null;
+            }
+            Global.SaveGlobalConfigSetting(name, value);
         }
 
         /// <summary>

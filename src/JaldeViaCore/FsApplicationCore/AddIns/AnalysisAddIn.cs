@@ -136,9 +136,10 @@ namespace JaldeVia.FsApplicationCore.AddIns
         /// </summary>
         private void UpdateRestoreMenus()
         {
+            ScanData scan = this.Customer == null ? null : this.Customer.CurrentScanData;
+
             foreach (Side side in new[] { Side.Left, Side.Right })
             {
-                ScanData scan = this.Customer == null ? null : this.Customer.CurrentScanData;
                 FsImage edited = scan == null ? null : (side == Side.Left ? scan.LeftFootOverrideImage : scan.RightFootOverrideImage);
                 System.Windows.Forms.ContextMenuStrip menu = null;
                 if (edited != null)
