@@ -43,16 +43,29 @@ namespace FootSteps.Tests
             FootStepsCoreApplication kernel = StartKernel();
             bool shoeType = !kernel.ShowResultShoeType;
             bool sizeUK = !kernel.ShowShoeSizeUK;
+            float sizeModifierUK = UnitConversion.SizeModifierUK;
 
             kernel.ShowResultShoeType = shoeType;
             kernel.ShowShoeSizeUK = sizeUK;
+            // As the settings dialog's Save does with a typed size modifier.
+            UnitConversion.SizeModifierUK = -24.5f;
+            kernel.SaveGlobalConfigSettings();
             // As in a new process, which starts with the built-in values.
             Global.ShowResultShoeType = !shoeType;
             Global.ShowShoeSizeUK = !sizeUK;
+            UnitConversion.SizeModifierUK = sizeModifierUK;
 
-            FootStepsCoreApplication restarted = StartKernel();
-            Assert.Equal(shoeType, restarted.ShowResultShoeType);
-            Assert.Equal(sizeUK, restarted.ShowShoeSizeUK);
+            try
+            {
+                FootStepsCoreApplication restarted = StartKernel();
+                Assert.Equal(shoeType, restarted.ShowResultShoeType);
+                Assert.Equal(sizeUK, restarted.ShowShoeSizeUK);
+                Assert.Equal(-24.5f, UnitConversion.SizeModifierUK);
+            }
+            finally
+            {
+                UnitConversion.SizeModifierUK = sizeModifierUK;
+            }
         }
 
         [Fact]

@@ -516,10 +516,11 @@ namespace JaldeVia.FootSteps.Windows
 		private void ApplyFilterSettingsToUI()
 		{
 			// This is the inverse of GetPreprocessingParameters and reads the static corrections,
-			// not m_ImageFilterSettings: 1.25 gives 25 and 0.01 gives -99.
-			imageBrightnessSlider.Value = ((FsImageFilter.PreprocessingBrightnessCorrection - 1) * 100);
-			imageContrastSlider.Value = ((FsImageFilter.PreprocessingContrastCorrection - 1) * 100);
-			imageSaturationSlider.Value = ((FsImageFilter.PreprocessingSaturationCorrection - 1) * 100);
+			// not m_ImageFilterSettings: 1.25 gives 25 and 0.01 gives -99. Each is rounded to the
+			// whole step, so a value left untouched is saved as it was.
+			imageBrightnessSlider.Value = Math.Round((FsImageFilter.PreprocessingBrightnessCorrection - 1) * 100);
+			imageContrastSlider.Value = Math.Round((FsImageFilter.PreprocessingContrastCorrection - 1) * 100);
+			imageSaturationSlider.Value = Math.Round((FsImageFilter.PreprocessingSaturationCorrection - 1) * 100);
 			// Setting these sliders raises their ValueChanged handlers. Those write the slider
 			// value back into m_ImageFilterSettings, clamped to the slider range and truncated to
 			// int, and schedule a preview once the window is visible. gammaSlider writes back only

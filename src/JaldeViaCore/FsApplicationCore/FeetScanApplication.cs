@@ -560,6 +560,9 @@ namespace JaldeVia.FsApplicationCore
 
             // Measuring corrections
             Global.ShoesizeCorrection = Global.ReadGlobalConfigSetting("ShoesizeCorrection", Global.ShoesizeCorrection);
+            UnitConversion.SizeModifierUK = Global.ReadGlobalConfigSetting("SizeModifierUK", UnitConversion.SizeModifierUK);
+            UnitConversion.SizeModifierUSAMen = Global.ReadGlobalConfigSetting("SizeModifierUSAMen", UnitConversion.SizeModifierUSAMen);
+            UnitConversion.SizeModifierUSAWomen = Global.ReadGlobalConfigSetting("SizeModifierUSAWomen", UnitConversion.SizeModifierUSAWomen);
             Global.MeasuringCorrection2D = Global.ReadGlobalConfigSetting("MeasuringCorrection2D", Global.MeasuringCorrection2D);
             Global.MeasuringCorrection3D = Global.ReadGlobalConfigSetting("MeasuringCorrection3D", Global.MeasuringCorrection3D);
             Global.ArchColorLimitFactor = Global.ReadGlobalConfigSetting("ArchColorLimitFactor", Global.ArchColorLimitFactor);
@@ -643,11 +646,14 @@ namespace JaldeVia.FsApplicationCore
         }
 
         /// <summary>
-        /// Saves the measuring corrections.
+        /// Saves the measuring corrections and the size modifiers.
         /// </summary>
         public void SaveGlobalConfigSettings()
         {
             Global.SaveGlobalConfigSetting("ShoesizeCorrection", Global.ShoesizeCorrection);
+            Global.SaveGlobalConfigSetting("SizeModifierUK", UnitConversion.SizeModifierUK);
+            Global.SaveGlobalConfigSetting("SizeModifierUSAMen", UnitConversion.SizeModifierUSAMen);
+            Global.SaveGlobalConfigSetting("SizeModifierUSAWomen", UnitConversion.SizeModifierUSAWomen);
             Global.SaveGlobalConfigSetting("MeasuringCorrection2D", Global.MeasuringCorrection2D);
             Global.SaveGlobalConfigSetting("MeasuringCorrection3D", Global.MeasuringCorrection3D);
             Global.SaveGlobalConfigSetting("ArchColorLimitFactor", Global.ArchColorLimitFactor);
