@@ -254,15 +254,15 @@ namespace JaldeVia.FootSteps
                             this.CustomerEditReadyEvent(this, args);
                         }
                     }
+
+                    success = true;
                 }
                 catch (Exception ex)
                 {
                     // Exceptions from the save are shown to the user instead of escaping the click
-                    // or closing handler.
+                    // or closing handler, and the dialog stays open.
                     MessageBox.Show(this, ex.Message, Global.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-
-                success = true;
             }
 
             return success;

@@ -73,10 +73,10 @@ namespace JaldeVia.FootSteps
         {
             // The per-user Documents folder is used if it exists; otherwise the shared Documents
             // folder is returned, whether it exists or not.
-            string defaultDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ManufacturerName, applicationName);
+            string defaultDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), manufacturerName, applicationName);
             if (!Directory.Exists(defaultDataDirectory))
             {
-                defaultDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), ManufacturerName, applicationName);
+                defaultDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), manufacturerName, applicationName);
             }
             return defaultDataDirectory;
         }
@@ -234,7 +234,7 @@ namespace JaldeVia.FootSteps
                             if (item.StartsWith("addnew", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 CommandLineArgs.Add("addnew");
-                                CommandLineArgs.Add(item.Replace("addnew", ""));
+                                CommandLineArgs.Add(item.Substring("addnew".Length));
                             }
                             else
                             {

@@ -705,10 +705,14 @@ namespace JaldeVia.FootSteps
             {
                 m_WaitCnt--;
             }
-            if (m_WaitCnt == 0 && m_WaitDialog != null)
+            if (m_WaitCnt == 0)
             {
-                m_WaitDialog.Close();
-                m_WaitDialog = null;
+                // A finished progress run may have closed the shared dialog already.
+                if (m_WaitDialog != null)
+                {
+                    m_WaitDialog.Close();
+                    m_WaitDialog = null;
+                }
                 Mouse.OverrideCursor = null;
                 if (!IsActive)
                 {

@@ -159,8 +159,8 @@ namespace JaldeVia.FootSteps
 
 
         /// <summary>
-        /// Keeps digits, control characters and the UI culture's currency decimal separator. With
-        /// "." as that separator, "42.5a" becomes "42.5".
+        /// Keeps digits, control characters and the current culture's decimal separator, the one
+        /// ShoeSize parses with. With "." as that separator, "42.5a" becomes "42.5".
         /// </summary>
         private void shoeSizeTextbox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -172,7 +172,7 @@ namespace JaldeVia.FootSteps
 
             foreach (char c in tb.Text.ToCharArray())
             {
-                if (char.IsDigit(c) || char.IsControl(c) || c.ToString() == CultureInfo.CurrentUICulture.NumberFormat.CurrencyDecimalSeparator)
+                if (char.IsDigit(c) || char.IsControl(c) || c.ToString() == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)
                 {
                     sNew = sNew + c.ToString();
                 }

@@ -94,8 +94,8 @@ namespace JaldeVia.FootSteps.AddIns
 			var leftFootAnalyzer = AddIn.GetAnalyzer(Side.Left);
 			var rightFootAnalyzer = AddIn.GetAnalyzer(Side.Right);
 
-			// If either analyzer is missing, neither side is updated and the labels keep their
-			// earlier values.
+			// If either analyzer is missing, the labels of both sides are cleared, so they don't
+			// keep an earlier customer's values.
 			if (leftFootAnalyzer != null && rightFootAnalyzer != null)
 			{
 				// Only the ball-width, Mondopoint and European labels are passed; the null slots
@@ -109,6 +109,11 @@ namespace JaldeVia.FootSteps.AddIns
 					rightBallWidthLabel, null, null, null, null, 
 					rightMondoPointLabel, rightEuropeanLabel, null, null, null, null, 
 					null, null);
+			}
+			else
+			{
+				leftBallWidthLabel.Content = leftMondoPointLabel.Content = leftEuropeanLabel.Content = null;
+				rightBallWidthLabel.Content = rightMondoPointLabel.Content = rightEuropeanLabel.Content = null;
 			}
 		}
 

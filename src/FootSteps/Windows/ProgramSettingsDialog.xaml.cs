@@ -807,9 +807,10 @@ namespace JaldeVia.FootSteps.Windows {
                     PasswordDialog pwDlg = new PasswordDialog();
                     pwDlg.Owner = this;
                     // Access is granted only when the dialog returns true and the password
-                    // matches. Once granted, it holds for the rest of this dialog's life, so the
+                    // matches the global setting VendorEMailPassword; while that is not set, it is
+                    // refused. Once granted, it holds for the rest of this dialog's life, so the
                     // prompt appears at most once per granted session.
-                    if(((bool?)pwDlg.ShowDialog() ?? false) && pwDlg.Password == "VENDOR_EMAIL_PASSWORD") {
+                    if(((bool?)pwDlg.ShowDialog() ?? false) && !string.IsNullOrEmpty(pwDlg.Password) && pwDlg.Password == Global.ReadGlobalConfigSetting<string>("VendorEMailPassword", null)) {
                         m_CanChangeVendorEMail = true;
                     }
                 }

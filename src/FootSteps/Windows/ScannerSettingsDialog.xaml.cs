@@ -336,8 +336,11 @@ namespace JaldeVia.FootSteps.Windows
 								// cleared to the background colour and both extracted feet are
 								// drawn back at their bounding rectangles, so everything outside
 								// the feet becomes background. If either foot is null, the
-								// corrected but unextracted scan is shown instead.
-								tmpScanImage = m_ImageFilter.CopyImage(tmpScanImage, imageProcessingMode);
+								// corrected but unextracted scan is shown instead. The corrected
+								// copy is disposed once the canvas is made from it.
+								Bitmap correctedImage = tmpScanImage;
+								tmpScanImage = m_ImageFilter.CopyImage(correctedImage, imageProcessingMode);
+								correctedImage.Dispose();
 								if (extractedLeftFoot != null && extractedRightFoot != null)
 								{
 									//Now put the parts together ...
@@ -348,6 +351,8 @@ namespace JaldeVia.FootSteps.Windows
 										graph.DrawImage(extractedRightFoot, rightFootBoundRect.X, rightFootBoundRect.Y);
 									}
 								}
+								extractedLeftFoot?.Dispose();
+								extractedRightFoot?.Dispose();
 							}
 							else
 							{
@@ -438,6 +443,7 @@ namespace JaldeVia.FootSteps.Windows
 								brush.Dispose();
 							}
 							brush = null;
+							attr.Dispose();
 						}
 						DisplayPreviewImage(imageToDisplay);
 					}
@@ -733,6 +739,8 @@ namespace JaldeVia.FootSteps.Windows
 							FsImage rightImage = new FsImage(tmpScannerDevice.FileNameRight);
 							// The right scan is passed first.
 							OriginalImage = GdiHelpers.JoinBitmaps(rightImage.Picture, leftImage.Picture);
+							leftImage.Dispose();
+							rightImage.Dispose();
 							if (OriginalImage == null)
 							{
 								throw new Exception("Scanning failed.");
