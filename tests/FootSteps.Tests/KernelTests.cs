@@ -80,6 +80,8 @@ namespace FootSteps.Tests
 
             Assert.True(kernel.UnlockExpertMode(true, "heel-toe"));
             Assert.True(kernel.CanSwitchToExpertMode);
+            // No password is built in: the vendor e-mail stays locked while its setting is not set.
+            Assert.False(kernel.CheckVendorEMailPermission("VENDOR_EMAIL_PASSWORD"));
         }
 
         [Theory]

@@ -351,8 +351,14 @@ namespace JaldeVia.FootSteps.Windows
 										graph.DrawImage(extractedRightFoot, rightFootBoundRect.X, rightFootBoundRect.Y);
 									}
 								}
-								extractedLeftFoot?.Dispose();
-								extractedRightFoot?.Dispose();
+								if (extractedLeftFoot != null)
+								{
+									extractedLeftFoot.Dispose();
+								}
+								if (extractedRightFoot != null)
+								{
+									extractedRightFoot.Dispose();
+								}
 							}
 							else
 							{

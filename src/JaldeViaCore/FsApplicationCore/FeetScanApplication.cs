@@ -713,6 +713,14 @@ namespace JaldeVia.FsApplicationCore
             return IsPasswordCorrect("ProtectedModePassword", password);
         }
 
+        /// <summary>
+        /// Gets whether the password is the one that unlocks the vendor e-mail address.
+        /// </summary>
+        public bool CheckVendorEMailPermission(string password)
+        {
+            return IsPasswordCorrect("VendorEMailPassword", password);
+        }
+
         #endregion
 
         #region Scanner
