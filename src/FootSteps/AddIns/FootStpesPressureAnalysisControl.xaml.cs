@@ -34,10 +34,9 @@ namespace JaldeVia.FootSteps.AddIns {
          m_AddIn = addIn;
          InitializeComponent();
 
-         // Both casts throw if the add-in is not an FsPictureBoxAddIn; the picture boxes belong to
-         // the add-in and are only hosted here.
-         leftWinFormsHost.Child = ((FsPictureBoxAddIn)AddIn).PictureBoxLeft;
-         rightWinFormsHost.Child = ((FsPictureBoxAddIn)AddIn).PictureBoxRight;
+         // The picture boxes belong to the add-in and are only hosted here.
+         leftWinFormsHost.Child = AddIn.PictureBoxLeft;
+         rightWinFormsHost.Child = AddIn.PictureBoxRight;
       }
 
       #endregion
@@ -107,14 +106,14 @@ namespace JaldeVia.FootSteps.AddIns {
       }
 
       private void gamaSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
-         ((FsPictureBoxAddIn)AddIn).SetGamma((float)gammaSlider.Value);
+         AddIn.SetGamma((float)gammaSlider.Value);
       }
 
       private void saturationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
          // ValueChanged can fire during InitializeComponent, before the slider field or the add-in
          // is assigned.
          if (AddIn != null && saturationSlider != null) {
-            ((FsPictureBoxAddIn)AddIn).ApplySaturation((float)saturationSlider.Value);
+            AddIn.ApplySaturation((float)saturationSlider.Value);
          }
       }
 
@@ -240,19 +239,19 @@ namespace JaldeVia.FootSteps.AddIns {
       #endregion
 
       private void satSaveButton_Click(object sender, RoutedEventArgs e) {
-         ((FsPictureBoxAddIn)AddIn).SaveSaturation((float)saturationSlider.Value);
+         AddIn.SaveSaturation((float)saturationSlider.Value);
       }
 
       private void satRestoreButton_Click(object sender, RoutedEventArgs e) {
-         saturationSlider.Value = ((FsPictureBoxAddIn)AddIn).LoadSaturation();
+         saturationSlider.Value = AddIn.LoadSaturation();
       }
 
       private void gamSaveButton_Click(object sender, RoutedEventArgs e) {
-         ((FsPictureBoxAddIn)AddIn).SaveGamma((float)gammaSlider.Value);
+         AddIn.SaveGamma((float)gammaSlider.Value);
       }
 
       private void gamRestoreButton_Click(object sender, RoutedEventArgs e) {
-         gammaSlider.Value = ((FsPictureBoxAddIn)AddIn).LoadGamma();
+         gammaSlider.Value = AddIn.LoadGamma();
       }
    }
 }
