@@ -167,13 +167,13 @@ namespace JaldeVia.FootSteps.AddIns
 
         public void UpdateUI()
         {
-            var visibility = centerShoeLabel.Visibility = rightShoeLabel.Visibility = leftShoeLabel.Visibility = 
+            centerShoeLabel.Visibility = rightShoeLabel.Visibility = leftShoeLabel.Visibility = 
                                     WpfHelper.GetVisibility(Global.ShowResultShoeType);
-            visibility = centerInsoleLabel.Visibility = rightInsoleLabel.Visibility = leftInsoleLabel.Visibility = 
+            centerInsoleLabel.Visibility = rightInsoleLabel.Visibility = leftInsoleLabel.Visibility = 
                                     WpfHelper.GetVisibility(Global.ShowResultInsoleType);
-            visibility = centerPronationLabel.Visibility = rightPronationLabel.Visibility = leftPronationLabel.Visibility = 
+            centerPronationLabel.Visibility = rightPronationLabel.Visibility = leftPronationLabel.Visibility = 
                                     WpfHelper.GetVisibility(Global.ShowResultPronationType);
-            visibility = centerFootTypeLabel.Visibility = rightFootTypeLabel.Visibility = leftFootTypeLabel.Visibility = 
+            centerFootTypeLabel.Visibility = rightFootTypeLabel.Visibility = leftFootTypeLabel.Visibility = 
                                     WpfHelper.GetVisibility(Global.ShowResultFootType);
             // The shoe-size flag overrides the per-system flags. When it is off, Mondopoint and
             // European labels are hidden together. When it is on, each system follows its own
@@ -182,14 +182,14 @@ namespace JaldeVia.FootSteps.AddIns
             {
                 leftMondoPointLabel.Visibility = centerMondoPointLabel.Visibility = rightMondoPointLabel.Visibility =
                     leftEuropeanLabel.Visibility = centerEuropeanLabel.Visibility = rightEuropeanLabel.Visibility =
-                            visibility = WpfHelper.GetVisibility(Global.ShowResultShoeSize);
+                            WpfHelper.GetVisibility(Global.ShowResultShoeSize);
             }
             else
             {
                 leftMondoPointLabel.Visibility = centerMondoPointLabel.Visibility = rightMondoPointLabel.Visibility =
-                        visibility = WpfHelper.GetVisibility(Global.ShowShoeSizeMP);
+                        WpfHelper.GetVisibility(Global.ShowShoeSizeMP);
                 leftEuropeanLabel.Visibility = centerEuropeanLabel.Visibility = rightEuropeanLabel.Visibility =
-                        visibility = WpfHelper.GetVisibility(Global.ShowShoeSizeEU);
+                        WpfHelper.GetVisibility(Global.ShowShoeSizeEU);
             }
         }
 
@@ -454,8 +454,7 @@ namespace JaldeVia.FootSteps.AddIns
             matrix.RotateAt(new Quaternion(new Vector3D(0, 0, 1), angleZ), FootStepsAnalysis3DAddIn.CenterOfOrigin);
             upDirection = matrix.Transform(FootStepsAnalysis3DAddIn.DefaultCameraUpDirection);
                                     
-            var res = matrix.Transform(new Point3D(0, 0, FootStepsAnalysis3DAddIn.CenterOfOrigin.DistanceTo(camPt)));
-            return res;
+            return matrix.Transform(new Point3D(0, 0, FootStepsAnalysis3DAddIn.CenterOfOrigin.DistanceTo(camPt)));
         }
 
         private void DisplayModels(ModelType modelType)
@@ -971,8 +970,7 @@ namespace JaldeVia.FootSteps.AddIns
                         throw new NotSupportedException();
                     }
             }
-            string sRes = string.Format("{0}Foot{1}{2}", sSideKey, sGenderKey, sFootTypeKey);
-            return sRes;
+            return string.Format("{0}Foot{1}{2}", sSideKey, sGenderKey, sFootTypeKey);
         }
 
         /// <summary>

@@ -215,7 +215,6 @@ namespace JaldeVia.FootSteps.AddIns
             // The dragging flag prevents a second drag from starting while one is in progress.
             if (e.LeftButton == MouseButtonState.Pressed && !dragging)
             {
-                Point position = e.GetPosition(null);
                 StartDrag(sender, e);
             }
 
