@@ -617,7 +617,7 @@ namespace JaldeVia.FootSteps.AddIns
             // Mirrors X for the right foot (xF = -1) and shifts by the side's offset. Example:
             // getPoint(5, -3, 6) gives about (1.012, -7.5, 6) on the left and (-1.008, -7.5, 6) on
             // the right.
-            Point3D getPoint(double@as, double by, double co) => new Point3D(@as * xF, by, co) + positionOffset;
+            Point3D getPoint(double x, double y, double z) => new Point3D(x * xF, y, z) + positionOffset;
 
             List<Visual3D> visuals = new List<Visual3D>(); 
             visuals.AddRange(
@@ -1210,25 +1210,25 @@ namespace JaldeVia.FootSteps.AddIns
             // matching none of these stays Normal. isSkewFoot is true whenever the result is
             // FootSkewForward.
             isSkewFoot = analyzerLeft.IsSkewFoot || analyzerRight.IsSkewFoot;
-            FootType ft = FootType.Normal;
-            FootType ft1 = analyzerLeft.FootType;
-            FootType ft2 = analyzerRight.FootType;
-            if ((ft1 == FootType.FootSkewForward || ft2 == FootType.FootSkewForward) || isSkewFoot)
+            FootType footType = FootType.Normal;
+            FootType leftFootType = analyzerLeft.FootType;
+            FootType rightFootType = analyzerRight.FootType;
+            if ((leftFootType == FootType.FootSkewForward || rightFootType == FootType.FootSkewForward) || isSkewFoot)
             {
-                ft = FootType.FootSkewForward;
+                footType = FootType.FootSkewForward;
                 isSkewFoot = true;
             }
-            else if (ft1 == FootType.PronatedProtection || ft2 == FootType.PronatedProtection)
-                ft = FootType.PronatedProtection;
-            else if (ft1 == FootType.Flattened || ft2 == FootType.Flattened)
-                ft = FootType.Flattened;
-            else if (ft1 == FootType.Supinated || ft2 == FootType.Supinated)
-                ft = FootType.Supinated;
-            else if (ft1 == FootType.NeutralPlus || ft2 == FootType.NeutralPlus)
-                ft = FootType.NeutralPlus;
-            else if (ft1 == FootType.Normal || ft2 == FootType.Normal)
-                ft = FootType.Normal;
-            return ft;
+            else if (leftFootType == FootType.PronatedProtection || rightFootType == FootType.PronatedProtection)
+                footType = FootType.PronatedProtection;
+            else if (leftFootType == FootType.Flattened || rightFootType == FootType.Flattened)
+                footType = FootType.Flattened;
+            else if (leftFootType == FootType.Supinated || rightFootType == FootType.Supinated)
+                footType = FootType.Supinated;
+            else if (leftFootType == FootType.NeutralPlus || rightFootType == FootType.NeutralPlus)
+                footType = FootType.NeutralPlus;
+            else if (leftFootType == FootType.Normal || rightFootType == FootType.Normal)
+                footType = FootType.Normal;
+            return footType;
         }
 
         #endregion
@@ -1683,12 +1683,12 @@ namespace JaldeVia.FootSteps.AddIns
                     {
                         // A hit may land on a part inside a measure line; its parent is then taken
                         // as the line.
-                        MeasureLineVisual3D m = null;
+                        MeasureLineVisual3D measureLine = null;
                         if (foundModel is MeasureLineVisual3D)
-                            m = (MeasureLineVisual3D)foundModel;                        
+                            measureLine = (MeasureLineVisual3D)foundModel;                        
                         else
-                            m = (MeasureLineVisual3D)VisualTreeHelper.GetParent(foundModel);
-                        this.SelectedMeasureVisual = m;
+                            measureLine = (MeasureLineVisual3D)VisualTreeHelper.GetParent(foundModel);
+                        this.SelectedMeasureVisual = measureLine;
                     }
                     else
                     {
