@@ -214,23 +214,23 @@ namespace JaldeVia.FootSteps.AddIns
             foreach (string dir in Directory.GetDirectories(Global.GetInsoleTemplateDirectory(true)))
 			{
 				string name = Path.GetFileName(dir);
-				bool exclude = true;
+				bool isCategory = true;
 
 				if (String.Compare(name, DetailsDirName, true) == 0)
-					exclude = false;
+					isCategory = false;
 
-				if (exclude)
+				if (isCategory)
 				{
 					foreach (string languageName in LngTextProvider.GetLanguages())
 					{
 						if (String.Compare(name, languageName, true) == 0)
 						{
-							exclude = false;
+							isCategory = false;
 							break;
 						}
 					}
 				}
-				if (exclude)
+				if (isCategory)
 				{
                     var ic = new InsoleCategory(dir);
                     m_InsolesCollection.Add(ic);						
@@ -682,11 +682,11 @@ namespace JaldeVia.FootSteps.AddIns
 		/// Depth-first, in child order. Returns the first match, or null if the subtree contains no
 		/// T.
 		/// </summary>
-		private T GetFirstChild<T>(DependencyObject prop) where T : DependencyObject
+		private T GetFirstChild<T>(DependencyObject parent) where T : DependencyObject
 		{
-			for (int i = 0; i < VisualTreeHelper.GetChildrenCount(prop); i++)
+			for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
 			{
-				DependencyObject child = VisualTreeHelper.GetChild(prop, i);
+				DependencyObject child = VisualTreeHelper.GetChild(parent, i);
 
 				if (child != null)
 				{

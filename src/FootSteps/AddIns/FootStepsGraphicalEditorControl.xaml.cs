@@ -149,9 +149,9 @@ namespace JaldeVia.FootSteps.AddIns
         {
             if (satCheckBox.IsChecked == true)
             {
-                float f = m_AddIn.LoadSaturation();
-                saturationSlider.Value = f;
-                m_AddIn.ApplySaturation(f);
+                float saturation = m_AddIn.LoadSaturation();
+                saturationSlider.Value = saturation;
+                m_AddIn.ApplySaturation(saturation);
             }
         }
 

@@ -21,7 +21,7 @@ namespace JaldeVia.FootSteps.AddIns
 		/// wipes items added by any earlier instance.
 		/// </summary>
 		private static LastPaletteItem m_LastPaletteRootItem = new LastPaletteCategoryItem(string.Empty);
-		private static ObservableCollection<LastPaletteItem> m_LastImageItems = new ObservableCollection<LastPaletteItem>();
+		private static ObservableCollection<LastPaletteItem> m_LastPaletteItems = new ObservableCollection<LastPaletteItem>();
 
 		#region Constructors
 
@@ -77,7 +77,7 @@ namespace JaldeVia.FootSteps.AddIns
 
 		public ObservableCollection<LastPaletteItem> LastPaletteItems
 		{
-			get { return m_LastImageItems; }
+			get { return m_LastPaletteItems; }
 		}
 
 		public void Clear()
