@@ -149,9 +149,9 @@ namespace JaldeVia.FootSteps.AddIns
         {
             if (satCheckBox.IsChecked == true)
             {
-                float f = m_AddIn.LoadSaturation();
-                saturationSlider.Value = f;
-                m_AddIn.ApplySaturation(f);
+                float saturation = m_AddIn.LoadSaturation();
+                saturationSlider.Value = saturation;
+                m_AddIn.ApplySaturation(saturation);
             }
         }
 
@@ -215,7 +215,6 @@ namespace JaldeVia.FootSteps.AddIns
             // The dragging flag prevents a second drag from starting while one is in progress.
             if (e.LeftButton == MouseButtonState.Pressed && !dragging)
             {
-                Point position = e.GetPosition(null);
                 StartDrag(sender, e);
             }
 
