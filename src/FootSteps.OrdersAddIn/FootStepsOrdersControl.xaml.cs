@@ -392,7 +392,7 @@ namespace JaldeVia.FootSteps.AddIns
 			catch (Exception ex)
 			{
 				FeetScanApplication.LogError(ex);
-                AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.Ok, MsgBoxIcon.Error);
+                AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.OK, MsgBoxIcon.Error);
 			}
 			finally
 			{
@@ -411,7 +411,7 @@ namespace JaldeVia.FootSteps.AddIns
 			catch (Exception ex)
 			{
 				FeetScanApplication.LogError(ex);
-                AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.Ok, MsgBoxIcon.Error);
+                AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.OK, MsgBoxIcon.Error);
 			}
 			finally
 			{
@@ -426,7 +426,7 @@ namespace JaldeVia.FootSteps.AddIns
 			if (AddIn.BillingAddress.IsEmpty)
 			{
 				string text = LngTextProvider.GetText("MessageNoAddressSpecified");
-				AddIn.AddInHost.ShowMessageBox(text, MsgBoxButtons.Ok, MsgBoxIcon.Warning);
+				AddIn.AddInHost.ShowMessageBox(text, MsgBoxButtons.OK, MsgBoxIcon.Warning);
 				return;
 			}
 			SaveFileDialog sfd = new SaveFileDialog();
@@ -478,7 +478,7 @@ namespace JaldeVia.FootSteps.AddIns
 				catch (Exception ex)
 				{
 					FeetScanApplication.LogError(ex);
-					AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.Ok, MsgBoxIcon.Error);
+					AddIn.AddInHost.ShowMessageBox(ex.Message, MsgBoxButtons.OK, MsgBoxIcon.Error);
 				}
 				finally
 				{

@@ -154,10 +154,10 @@ namespace JaldeVia.FootSteps.Windows {
 
             // base.ShowDialog returns bool?, and null is treated as cancelled.
             if (!(base.ShowDialog() ?? false)) {
-                return JaldeVia.FsApplicationCore.DlgResult.Cancelled;
+                return JaldeVia.FsApplicationCore.DlgResult.Cancel;
             }
 
-            return JaldeVia.FsApplicationCore.DlgResult.Ok;
+            return JaldeVia.FsApplicationCore.DlgResult.OK;
         }
 
         #region Measuring corrections properties

@@ -3,17 +3,15 @@ namespace JaldeVia.FsApplicationCore
     #region Dialogs and Message Boxes
 
     /// <summary>
-    /// The answer of a dialog or message box. The callers spell some answers two or three ways;
-    /// such names share one value.
+    /// The answer of a dialog or message box. The licence dialog spells Cancel in capitals; both
+    /// names share one value.
     /// </summary>
     public enum DlgResult
     {
         None,
         OK,
-        Ok = OK,
         Cancel,
         CANCEL = Cancel,
-        Cancelled = Cancel,
         Yes,
         No
     }
@@ -24,7 +22,6 @@ namespace JaldeVia.FsApplicationCore
     public enum MsgBoxButtons
     {
         OK,
-        Ok = OK,
         OKCancel,
         YesNo,
         YesNoCancel
