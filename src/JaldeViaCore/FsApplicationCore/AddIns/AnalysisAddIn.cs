@@ -144,10 +144,9 @@ namespace JaldeVia.FsApplicationCore.AddIns
                 System.Windows.Forms.ContextMenuStrip menu = null;
                 if (edited != null)
                 {
-                    Side restoredSide = side;
                     menu = new System.Windows.Forms.ContextMenuStrip();
                     menu.Items.Add(LngTextProvider.GetText("MenuItem_RestoreScannedImage"), null,
-                        (sender, e) => this.OnRestoreOriginalImage(new RestoreImageEventArgs(restoredSide)));
+                        (sender, e) => this.OnRestoreOriginalImage(new RestoreImageEventArgs(side)));
                 }
                 this.GetPictureBox(side).ContextMenuStrip = menu;
             }

@@ -18,9 +18,8 @@ namespace JaldeVia.FsApplicationCore.AddIns
         public static IEnumerable<MenuItem> BuildMenuItemsFromMenuActions(IEnumerable<MenuAction> menuActions)
         {
             List<MenuItem> menuItems = new List<MenuItem>();
-            foreach (MenuAction menuAction in menuActions)
+            foreach (MenuAction action in menuActions)
             {
-                MenuAction action = menuAction;
                 MenuItem menuItem = new MenuItem();
                 // A menu header string marks its access key with an underscore, so a name's own
                 // underscores are doubled to be shown as they are.

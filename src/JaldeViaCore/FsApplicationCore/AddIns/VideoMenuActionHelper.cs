@@ -31,9 +31,8 @@ namespace JaldeVia.FsApplicationCore.AddIns
             IEnumerable<string> videoFiles = Directory.GetFiles(directory)
                 .Where(MediaFileHelper.IsVideoFile)
                 .OrderBy(f => f, StringComparer.OrdinalIgnoreCase);
-            foreach (string videoFile in videoFiles)
+            foreach (string filePath in videoFiles)
             {
-                string filePath = videoFile;
                 menuActions.Add(new MenuAction(Path.GetFileNameWithoutExtension(filePath), () => ui.PlayMedia(filePath)));
             }
             return menuActions;

@@ -464,8 +464,7 @@ namespace JaldeVia.FsApplicationCore.Objects
         /// </summary>
         private static DlgResult ShowMessage(string text, MsgBoxButtons buttons, MsgBoxIcon icon)
         {
-            IFeetScanApplicationAddInHost host = FeetScanApplication.Current;
-            return host.ShowMessageBox(text, buttons, icon);
+            return FeetScanApplication.Current.ShowMessageBox(text, buttons, icon);
         }
 
         #endregion
