@@ -493,7 +493,7 @@ namespace JaldeVia.FootSteps
             if (this.IsLoaded)
             {
                 // Sicherstellen dass das Fenster nicht außerhalb des Sichtbaren Bereiches wiederhergestellt wird (könnte vorkommen wenn ein Monitor entfernt wird).
-                Point location = new Point((double)left, (double)top);
+                Point location = new Point(left, top);
                 // An axis is reset when the window lies entirely outside the virtual screen on
                 // that axis. Example: with a virtual screen from 0 to 1920, a left of 2000 sets X
                 // to NaN and the window is centred. Left and Top can be negative for monitors to

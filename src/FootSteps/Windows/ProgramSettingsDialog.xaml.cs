@@ -810,7 +810,7 @@ namespace JaldeVia.FootSteps.Windows {
                     // matches the global setting VendorEMailPassword; while that is not set, it is
                     // refused. Once granted, it holds for the rest of this dialog's life, so the
                     // prompt appears at most once per granted session.
-                    if(((bool?)pwDlg.ShowDialog() ?? false) && m_CoreApp.CheckVendorEMailPermission(pwDlg.Password)) {
+                    if((pwDlg.ShowDialog() ?? false) && m_CoreApp.CheckVendorEMailPermission(pwDlg.Password)) {
                         m_CanChangeVendorEMail = true;
                     }
                 }
