@@ -386,7 +386,6 @@ namespace JaldeVia.FootSteps
                 return;
             }
             var selectionStart = tb.SelectionStart;
-            var selectionLength = tb.SelectionLength;
 
             string sNew = string.Empty;
 
@@ -419,7 +418,6 @@ namespace JaldeVia.FootSteps
                 return;
             }
             var selectionStart = tb.SelectionStart;
-            var selectionLength = tb.SelectionLength;
 
             string sNew = string.Empty;
 

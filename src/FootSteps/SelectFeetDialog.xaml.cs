@@ -166,7 +166,6 @@ namespace JaldeVia.FootSteps
         {
             var tb = sender as TextBox;
             var selectionStart = tb.SelectionStart;
-            var selectionLength = tb.SelectionLength;
 
             string sNew = string.Empty;
 

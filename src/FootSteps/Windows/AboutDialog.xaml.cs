@@ -75,8 +75,6 @@ namespace JaldeVia.FootSteps.Windows
                 // The finally block always clears the wait cursor, even when the check throws.
                 Mouse.OverrideCursor = Cursors.Wait;
 
-                Version version = typeof(JaldeVia.FsApplicationCore.FeetScanApplication).Assembly.GetName().Version;
-
                 // The download link is stored in the field so that the download and install
                 // handlers can use it later.
                 if (m_CoreApp.CheckForUpdate(JaldeVia.FsApplicationCore.Global.CheckUpdateUrl, ref m_UpdateDownLoadLink, ref isMandatory))

@@ -1487,9 +1487,8 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
 		private void saveDefaultSatButton_Click(object sender, RoutedEventArgs e)
 		{
-			var tmpSataturationValue = (float)pressureSaturationSlider.Value;
 			// This is stored in the core app immediately, independent of Save and close or Cancel.
-			m_CoreApp.DefaultPressureValue = tmpSataturationValue;
+			m_CoreApp.DefaultPressureValue = (float)pressureSaturationSlider.Value;
 		}
 
 		/// <summary>
@@ -1499,8 +1498,7 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
 		private void saveDefaultGamButton_Click(object sender, RoutedEventArgs e)
 		{
-			var tmpGammaValue = (float)defaultGammaSlider.Value;
-			m_CoreApp.DefaultContrastValue = tmpGammaValue;
+			m_CoreApp.DefaultContrastValue = (float)defaultGammaSlider.Value;
 		}
 		#endregion
 
