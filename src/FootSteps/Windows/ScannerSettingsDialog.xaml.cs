@@ -68,15 +68,15 @@ namespace JaldeVia.FootSteps.Windows
 
 			#region Fill comboboxes ...
 
-			comboBox1.Items.Clear();
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 72);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 96);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 100);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 150);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 200);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 300);
-			comboBox1.SelectedIndex = WpfComboBoxHelpers.GetComboBoxItemIndex(comboBox1, GlobalScannerSettings.Resolution);
-			WpfComboBoxHelpers.SetComboBoxStyle(comboBox1);
+			dpiComboBox.Items.Clear();
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 72);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 96);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 100);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 150);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 200);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 300);
+			dpiComboBox.SelectedIndex = WpfComboBoxHelpers.GetComboBoxItemIndex(dpiComboBox, GlobalScannerSettings.Resolution);
+			WpfComboBoxHelpers.SetComboBoxStyle(dpiComboBox);
 			scannerBrightnessSlider.Value = GlobalScannerSettings.Brightness;
 			scannerContrastSlider.Value = GlobalScannerSettings.Contrast;
 			// These groups are hidden but their sliders are still filled, so their handlers keep
@@ -1027,11 +1027,11 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="SelectionChangedEventArgs"/> instance containing the event data.</param>
 		private void dpiComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			if (comboBox1 != null)
+			if (dpiComboBox != null)
 			{
-				if (comboBox1.SelectedIndex >= 0)
+				if (dpiComboBox.SelectedIndex >= 0)
 				{
-					var resolution = WpfComboBoxHelpers.GetComboBoxItemValue<int>(comboBox1, comboBox1.SelectedIndex);
+					var resolution = WpfComboBoxHelpers.GetComboBoxItemValue<int>(dpiComboBox, dpiComboBox.SelectedIndex);
 					// A resolution of 0 is ignored.
 					if (resolution != 0)
 					{
