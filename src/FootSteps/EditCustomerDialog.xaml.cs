@@ -297,9 +297,9 @@ namespace JaldeVia.FootSteps
                     if (Customer.CustomerExists(firstName, lastName))
                     {
                         // Format arguments: {0} first name, {1} last name, {2} line break.
-                        var messageText2 = string.Format(LngTextProvider.GetText("MessageCustomerNameAlreadyExists"), firstName, lastName, Environment.NewLine);
+                        var duplicateNameText = string.Format(LngTextProvider.GetText("MessageCustomerNameAlreadyExists"), firstName, lastName, Environment.NewLine);
 
-                        success = MessageBox.Show(messageText2, Global.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes;
+                        success = MessageBox.Show(duplicateNameText, Global.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace JaldeVia.FootSteps.Windows {
         float origSizeModifierUSAMen;
         float origSizeModifierUSAWomen;
         bool m_CanChangeVendorEMail;
-        bool m_ResettingPassword;
+        bool m_ResettingVendorEMail;
         bool m_ExportPasswordChanged;
 
         public ProgramSettingsDialog(Window owner) {
@@ -798,9 +798,9 @@ namespace JaldeVia.FootSteps.Windows {
         private bool CanChangeVendorEMail() {
             
             // The text is also set while loading, before the window is visible, and that must not
-            // prompt. m_ResettingPassword stops the reset below from re-entering this check and
-            // asking a second time.
-            if(IsVisible && !m_ResettingPassword) {
+            // prompt. m_ResettingVendorEMail stops the reset below from re-entering this check
+            // and asking a second time.
+            if(IsVisible && !m_ResettingVendorEMail) {
                 // password protected
                 if(m_CanChangeVendorEMail == false) {
                     // ask for password
@@ -816,13 +816,13 @@ namespace JaldeVia.FootSteps.Windows {
                 }
                 if (!m_CanChangeVendorEMail) {
                     try {
-                        m_ResettingPassword = true;
+                        m_ResettingVendorEMail = true;
                         // Puts back the stored address after a refused or cancelled prompt. The
                         // flag stops the TextChanged raised by this assignment from prompting
                         // again.
                         vendorEMailTextBox.Text = Global.VendorEMail;
                     } finally {
-                        m_ResettingPassword = false;
+                        m_ResettingVendorEMail = false;
                     }
                 }
             }

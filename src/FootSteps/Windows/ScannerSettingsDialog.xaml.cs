@@ -634,9 +634,9 @@ namespace JaldeVia.FootSteps.Windows
 		{
 			System.Drawing.Color filterColor = System.Drawing.Color.Empty;
 			// The slider range of 0 to 255 fits a byte.
-			Byte brigntness = (Byte)m_ImageFilterSettings.ColorFilterBrightness;
+			Byte brightness = (Byte)m_ImageFilterSettings.ColorFilterBrightness;
 			//Set Brightness Colorbox
-			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue, brigntness);
+			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue, brightness);
 			colorBrightnessRectangle.Fill = new SolidColorBrush(System.Windows.Media.Color.FromArgb(filterColor.A, filterColor.R, filterColor.G, filterColor.B));
 			//Set Colorbox for variation
 			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue);
