@@ -68,15 +68,15 @@ namespace JaldeVia.FootSteps.Windows
 
 			#region Fill comboboxes ...
 
-			comboBox1.Items.Clear();
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 72);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 96);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 100);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 150);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 200);
-			WpfComboBoxHelpers.AddComboBoxItem(comboBox1, 300);
-			comboBox1.SelectedIndex = WpfComboBoxHelpers.GetComboBoxItemIndex(comboBox1, GlobalScannerSettings.Resolution);
-			WpfComboBoxHelpers.SetComboBoxStyle(comboBox1);
+			dpiComboBox.Items.Clear();
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 72);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 96);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 100);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 150);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 200);
+			WpfComboBoxHelpers.AddComboBoxItem(dpiComboBox, 300);
+			dpiComboBox.SelectedIndex = WpfComboBoxHelpers.GetComboBoxItemIndex(dpiComboBox, GlobalScannerSettings.Resolution);
+			WpfComboBoxHelpers.SetComboBoxStyle(dpiComboBox);
 			scannerBrightnessSlider.Value = GlobalScannerSettings.Brightness;
 			scannerContrastSlider.Value = GlobalScannerSettings.Contrast;
 			// These groups are hidden but their sliders are still filled, so their handlers keep
@@ -634,9 +634,9 @@ namespace JaldeVia.FootSteps.Windows
 		{
 			System.Drawing.Color filterColor = System.Drawing.Color.Empty;
 			// The slider range of 0 to 255 fits a byte.
-			Byte brigntness = (Byte)m_ImageFilterSettings.ColorFilterBrightness;
+			Byte brightness = (Byte)m_ImageFilterSettings.ColorFilterBrightness;
 			//Set Brightness Colorbox
-			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue, brigntness);
+			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue, brightness);
 			colorBrightnessRectangle.Fill = new SolidColorBrush(System.Windows.Media.Color.FromArgb(filterColor.A, filterColor.R, filterColor.G, filterColor.B));
 			//Set Colorbox for variation
 			filterColor = FsImageFilter.ColorkeyRawValueToColor(m_ImageFilterSettings.ColorFilterLowValue);
@@ -1027,11 +1027,11 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="SelectionChangedEventArgs"/> instance containing the event data.</param>
 		private void dpiComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			if (comboBox1 != null)
+			if (dpiComboBox != null)
 			{
-				if (comboBox1.SelectedIndex >= 0)
+				if (dpiComboBox.SelectedIndex >= 0)
 				{
-					var resolution = WpfComboBoxHelpers.GetComboBoxItemValue<int>(comboBox1, comboBox1.SelectedIndex);
+					var resolution = WpfComboBoxHelpers.GetComboBoxItemValue<int>(dpiComboBox, dpiComboBox.SelectedIndex);
 					// A resolution of 0 is ignored.
 					if (resolution != 0)
 					{
@@ -1487,9 +1487,8 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
 		private void saveDefaultSatButton_Click(object sender, RoutedEventArgs e)
 		{
-			var tmpSataturationValue = (float)pressureSaturationSlider.Value;
 			// This is stored in the core app immediately, independent of Save and close or Cancel.
-			m_CoreApp.DefaultPressureValue = tmpSataturationValue;
+			m_CoreApp.DefaultPressureValue = (float)pressureSaturationSlider.Value;
 		}
 
 		/// <summary>
@@ -1499,8 +1498,7 @@ namespace JaldeVia.FootSteps.Windows
 		/// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
 		private void saveDefaultGamButton_Click(object sender, RoutedEventArgs e)
 		{
-			var tmpGammaValue = (float)defaultGammaSlider.Value;
-			m_CoreApp.DefaultContrastValue = tmpGammaValue;
+			m_CoreApp.DefaultContrastValue = (float)defaultGammaSlider.Value;
 		}
 		#endregion
 
