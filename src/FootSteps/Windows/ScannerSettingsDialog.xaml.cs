@@ -8,6 +8,7 @@ using System.Drawing;
 using JaldeVia.FsApplicationCore;
 using JaldeVia.ImageAcquisition;
 using JaldeVia.FootSteps.Windows;
+using lib;
 
 namespace JaldeVia.FootSteps.Windows
 {
